@@ -1,0 +1,602 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Vbe.Interop;
+namespace VBAIndenter
+{
+    class IndenterTools
+    {
+        private static IndenterTools dice;
+        internal static IndenterTools Dice
+        {
+            get { return IndenterTools.dice; }
+            private set { IndenterTools.dice = value; }
+        }
+
+        private VBE VBE;
+
+        /// <summary>
+        /// Dice is the single shared instance, created when the class is first used.
+        /// </summary>
+        static IndenterTools()
+        {
+            IndenterTools.dice = null;
+            IndenterTools.Dice = new IndenterTools();
+        }
+        private IndenterTools()
+        {
+        }
+        /// <summary>
+        /// Get some key data from application
+        /// </summary>
+        /// <param name="vbe"></param>
+        public void Initializer(VBE vbe)
+        {
+            if (vbe != null)
+            {
+            }
+            else
+            {
+                // A null editor object is rejected before anything is stored.
+                throw new NullReferenceException();
+            }
+            this.VBE = vbe;
+            // Dice is replaced with a new instance whose VBE field is not set. The vbe value is
+            // stored only on this instance.
+            IndenterTools.Dice = new IndenterTools();
+        }
+
+        /// <summary>
+        /// Checks the selected API declaration against the database and offers to insert the database's statement.
+        /// </summary>
+        /// <param name="apitxt"></param>
+        public void FN_VBE_ApiPattern(ApiFile apitxt)
+        {
+            var vbProject = App.CurrentVbProject;
+            CodePane codePane = vbProject.GetActiveCodePane();
+            if (codePane == null) return;
+
+            CodeModule mainCodeModule;
+            try
+            {
+                // The code module is the container of the code.
+                mainCodeModule = vbProject.ActiveCodeModule;
+                if (mainCodeModule == null) return;
+
+                int yy=0, xx=0, y = 0, x = 0;
+                codePane.GetSelection(out yy, out xx, out y, out x);
+                // A selection ending at column 1 of the next line is treated as a single line.
+                if (y > yy && x == 1) y--;
+
+                if (y > yy)
+                {
+                    MessageBox.Show("不能选择多行代码!", "友情提示：", MessageBoxButtons.OK);
+                    return;
+                }
+
+                bool isPtrSafe = false;
+
+                StringBuilder warning = new StringBuilder();//报warning
+
+                string comment = string.Empty;
+                string tmpStr = string.Empty;
+
+                //find the fist line of  this api,may be multiple lines sytax.
+                for (int idx = yy - 1; idx > 1; idx--)
+                {
+                    tmpStr = mainCodeModule[idx, 1];
+                    if (string.IsNullOrEmpty(tmpStr))
+                    { break; }
+
+                    tmpStr = GetComment(tmpStr, out comment);
+
+                    if (IsMoreLines(tmpStr))
+                        yy--;
+                    else 
+                        break;
+                }
+
+                int firstLine;
+                //the first line of the API must be a declare statement
+                for (firstLine = yy; firstLine <= yy; firstLine++)
+                {
+                    tmpStr = mainCodeModule[firstLine, 1];
+
+                    // A Declare statement shorter than 30 characters is rejected outright.
+                    if (string.IsNullOrEmpty(tmpStr) || tmpStr.Length < 30) return;
+                    else 
+                    {
+                        if (IsDeclaredStatement(tmpStr)!=true) return;
+                        break;
+                    }
+                }
+                string  linesOfAPI= tmpStr;//the content of orginal api!
+                tmpStr = GetComment(tmpStr, out comment);
+
+                while (IsMoreLines(tmpStr))
+                {
+                    firstLine++;
+                    var second_segment = mainCodeModule[firstLine, 1];
+                    // The trailing "_" is cut off and the next physical line, with its comment
+                    // removed, is appended. A chain of continuations becomes one logical
+                    // statement.
+                    tmpStr = tmpStr.Substring(0, tmpStr.Length - 1) + GetComment(second_segment, out comment);
+                }
+                //remove the "_" and the last space.string result started with "Declare " and ended with  ")"
+                if (tmpStr.EndsWith(" _")) tmpStr = tmpStr.Substring(0, tmpStr.Length - 2);//remove " _"
+                //need fixed?if already x64 or not declared
+                if (tmpStr.ToLower().Contains("ptrsafe"))
+                    isPtrSafe = true;
+                else isPtrSafe = false;
+
+                //get the prefix,public or private
+                var prefix = string.Empty;
+                if (tmpStr.ToLower().StartsWith("public ") || tmpStr.ToLower().StartsWith("private "))
+                { prefix = tmpStr.Split(' ')[0] + " "; }
+
+
+                //get function/subroutin name
+                var nameF = GetApiName(tmpStr);
+                //get x64 function name if available
+                if (nameF.EndsWith("64")) nameF = nameF.Substring(0, nameF.Length - 2);
+
+                //get dll libname
+                string libName = GetLibName(tmpStr);
+                //获取 KEY
+                var yuan_key = "Declare-" + libName + "-" + nameF;
+
+                //原VBAIndenter的模式为：Declare-Kernel32-MessageBeepA
+
+                yuan_key = yuan_key.ToLower();
+
+                bool found = false;
+
+                string newVBEStatement = string.Empty;
+                if (apitxt.ApiConvertTable.ContainsKey(yuan_key))
+                {
+                    var newContent = apitxt.ApiConvertTable[yuan_key];
+                    if (isPtrSafe)
+                        newVBEStatement = prefix + newContent.VBPtrSafeContents;
+                    else
+                        newVBEStatement = prefix + newContent.VBContents;
+
+                    // Both sides drop a trailing ".dll" before the closing quote, so
+                    // "kernel32.dll" and "kernel32" compare as equal. The comparison ignores case.
+                    if (tmpStr.ToLower().Replace(".dll\"", "\"")==  newVBEStatement.ToLower().Replace(".dll\"", "\"") ) 
+                        found = true;
+                    else
+                        found = false;
+                    //报告差异
+                    if (found)
+                        MessageBox.Show("API定义与数据库一致，检查通过!", "友情提示：", MessageBoxButtons.OK);
+                    else
+                    {
+                        bool yes = (MessageBox.Show(
+                           "API的定义与数据库不一致!\r\n" +
+                           "是否插入数据库中的API定义语句?\r\n" + 
+                           "----------------------------------------\r\n" + newVBEStatement, "友情提示：",
+                               MessageBoxButtons.YesNo)==  DialogResult.Yes);
+                        if (yes) 
+                        { 
+                            // The stored statement is inserted as a commented-out line above the
+                            // declaration, and the original is left in place.
+                            mainCodeModule.InsertLines(yy, "'" + newVBEStatement);
+                        }
+                    }
+                }
+                else
+                    MessageBox.Show("数据库中没有此API的定义!", "tips", MessageBoxButtons.OK);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Check api declare error:" + ex.Message, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            return;
+        }
+
+        /// <summary>
+        /// Wraps the selected API declarations in a "#If Win64" block with 64-bit and 32-bit statements.
+        /// </summary>
+        /// <param name="apitxt"></param>
+        /// <param name="isFixOriginalCode"></param>
+        public void FN_VBE_ApiPtrsafePattern(ApiFile apitxt, bool isFixOriginalCode)
+        {
+            var vbProject = App.CurrentVbProject;
+            var codePane = vbProject.GetActiveCodePane();
+            if (codePane == null) return;
+
+            CodeModule mainCodeModule;
+
+            try
+            {
+                mainCodeModule = vbProject.ActiveCodeModule;
+                if (mainCodeModule == null) return;
+
+                //Get the selection in the Visual Basic Editor.
+                int y, x, endLine, endCol;
+                codePane.GetSelection(out y, out x, out endLine, out endCol);
+                // A selection ending at column 1 of a later line does not include that line, so it
+                // is dropped from the range.
+                if (endLine > y && endCol == 1) endLine--;
+
+                List<string> lstAPI64 = new List<string>();
+
+                List<string> lstAPI32 = new List<string>();
+
+                List<int> forReaload = new List<int>();
+                //lines of the current statement, to be deleted after inserting
+                List<int> lstTobeDeleted = new List<int>();//索引从1开始
+
+                bool isPtrSafe = false;
+                StringBuilder warning = new StringBuilder();//保存所有为找到Platform Statement的API名称
+
+                string comment = string.Empty;
+                string tmpStr = string.Empty;
+
+                bool foundDeclare = false;//已找到声明语句
+                int offset = 0;//第一条声明语句之前的语句数
+
+                //找到当前特别声明语句的第一行，语句可能跨越多行
+                for (int idx = y - 1; idx > 1; --idx)
+                {
+                    tmpStr = mainCodeModule[idx,1];
+                    if (string.IsNullOrEmpty(tmpStr))
+                    {break;}
+
+                    tmpStr = GetComment(tmpStr, out comment);
+
+                    if (IsMoreLines(tmpStr))
+                        y--;
+                    else 
+                        break; 
+                }
+
+                int firstLine;
+                for (firstLine = y; firstLine <= endLine; firstLine++)
+                {
+                    tmpStr = mainCodeModule[firstLine,1];
+
+                    //每行不能少于7个字符
+                    if (string.IsNullOrEmpty(tmpStr) || tmpStr.Length < 7)
+                    {
+                        if (!foundDeclare) offset++;
+                        continue;
+                    }
+                    string resTemp = tmpStr;
+                    tmpStr = GetComment(tmpStr, out comment);
+                    // Only the lines of the current statement are recorded here, and they are
+                    // copied to forReaload once the statement proves to be a Declare.
+                    lstTobeDeleted.Clear();
+                    lstTobeDeleted.Add(firstLine);
+                    while (IsMoreLines(tmpStr))//语句含跨行
+                    {
+                        firstLine++;
+                        string fixTemp = mainCodeModule[firstLine,1];
+                        resTemp = resTemp + "\r\n" + fixTemp;
+                        tmpStr = tmpStr.Substring(0, tmpStr.Length - 1) + GetComment(fixTemp, out comment);
+                        lstTobeDeleted.Add(firstLine);
+                    }
+
+                    //任意非DECLARE函数申明语句，如 Public | Private Function SetMainRange(prm_undo As Boolean) As Boolean
+                    if (IsDeclaredStatement(tmpStr) == false)
+                    {
+                        if (!foundDeclare) offset++;
+                        continue;
+                    }
+
+                    foundDeclare = true;
+
+                    #region Convert
+
+                    //如果在一条语句中存在":"(如Public aa As String:Declare Function aa Lib "user32" (bb As Any) as Long)，提示错误
+                    //保证每行语句不被":"分隔成为子语句
+                    if (tmpStr.Contains(":") && !(tmpStr.EndsWith(":")))
+                    {
+                        MessageBox.Show("语句中存在冒号，请移除之后再试!", "友情提示：", MessageBoxButtons.OK);
+                        return;
+                    }
+
+                    foreach (int i in lstTobeDeleted)
+                        forReaload.Add(i);
+
+                    //判断原语句是x32的还是x64的语句
+                    if (tmpStr.ToLower().Contains("ptrsafe")) { isPtrSafe = true; }
+                    else { isPtrSafe = false; }
+
+                    //找出突出的部分：funcion的名字，去除掉x64
+                    string shortFun = GetApiName(tmpStr);
+                    if (shortFun.EndsWith("64")) shortFun = shortFun.Substring(0, shortFun.Length - 2);
+
+                    //获得函数所在的lib名字
+                    string libName = GetLibName(tmpStr);
+
+                    //获取 KEY
+                    string name_k = "Declare-" + libName + "-" + shortFun;
+
+                    //原VBAIndenter的模式为：Declare-Kernel32-MessageBeepA
+
+                    name_k = name_k.ToLower();
+
+                    string prefix = string.Empty;
+                    //public/private/...
+                    if (tmpStr.ToLower().StartsWith("public ") || tmpStr.ToLower().StartsWith("private "))
+                        prefix = tmpStr.Split(' ')[0] + " ";
+
+                    // When isFixOriginalCode is false, the original text goes into its own branch
+                    // and the stored text fills the other branch. When it is true, both branches
+                    // use stored text, and the original is the fallback.
+                    if (isPtrSafe)
+                    {
+                        if (isFixOriginalCode == false) 
+                            lstAPI64.Add(resTemp);
+                        if (apitxt.ApiConvertTable.ContainsKey(name_k))
+                        {
+                            if (isFixOriginalCode)
+                            {
+                                if (apitxt.ApiConvertTable[name_k].VBPtrSafeContents != null && apitxt.ApiConvertTable[name_k].VBPtrSafeContents.Length > 0)
+                                    lstAPI64.Add(prefix + apitxt.ApiConvertTable[name_k].VBPtrSafeContents);
+                                else
+                                {
+                                    lstAPI64.Add(resTemp);
+                                    warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", shortFun);
+                                }
+                            }
+                            lstAPI32.Add(prefix + apitxt.ApiConvertTable[name_k].VBContents);
+                        }
+                        else
+                        {
+                            if (isFixOriginalCode) lstAPI64.Add(resTemp);
+                            warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
+                        }
+                    }
+                    else
+                    {
+                        if (isFixOriginalCode == false)
+                            lstAPI32.Add(resTemp);
+                        if (apitxt.ApiConvertTable.ContainsKey(name_k))
+                        {
+                            if (isFixOriginalCode)
+                            {
+                                if (apitxt.ApiConvertTable[name_k].VBContents != null && apitxt.ApiConvertTable[name_k].VBContents.Length > 0)
+                                    lstAPI32.Add(prefix + apitxt.ApiConvertTable[name_k].VBContents);
+                                else
+                                {
+                                    lstAPI32.Add(resTemp);
+                                    warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
+                                }
+                            }
+                            // This can add an empty or null stored 64-bit text without a warning.
+                            lstAPI64.Add(prefix + apitxt.ApiConvertTable[name_k].VBPtrSafeContents);
+                        }
+                        else
+                        {
+                            if (isFixOriginalCode) lstAPI32.Add(resTemp);
+                            warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
+                        }
+                    }
+
+                    #endregion
+                }//for离开
+
+                //在第一条声明语句之前插入条件编译块，然后删除原语句
+                if (lstAPI64.Count > 0 || lstAPI32.Count > 0)
+                {
+                    // The block goes above the first Declare found, not above the selection start;
+                    // offset counts the short or non-Declare lines skipped before it.
+                    var insertPos = y + offset;
+                    mainCodeModule.InsertLines(insertPos, "#If Win64 Then");
+
+                    insertPos++;
+                    foreach (var s in lstAPI64)
+                    {
+                        // Multi-line originals were joined with "\r\n", so they are split again
+                        // and each line is indented by four spaces.
+                        string[] aaa = s.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                        foreach (string bb in aaa)
+                        {
+                            string tmpS = "    " + bb;
+                            mainCodeModule.InsertLines(insertPos, tmpS);
+                            ++insertPos;
+                        }
+                    }
+
+                    mainCodeModule.InsertLines(insertPos,"#Else");
+                    ++insertPos;
+
+                    foreach (var s in lstAPI32)
+                    {
+                        string[] aaa = s.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                        foreach (string bb in aaa)
+                        {
+                            string tmpS = "    " + bb;
+                            mainCodeModule.InsertLines(insertPos, tmpS);
+                            ++insertPos;
+                        }
+                    }
+
+                    mainCodeModule.InsertLines(insertPos,"#End If");
+                    ++insertPos;
+
+                    // A blank line after "#End If" counts toward insertPos and so toward the
+                    // deletion offset.
+                    mainCodeModule.InsertLines(insertPos, "");
+                    ++insertPos;
+
+                    // The caret moves to the start of the new block.
+                    App.CurrentVbProject.GetActiveCodePane().SetSelection(y + offset, 1, y + offset, 1);
+
+                    int[] arr = forReaload.ToArray();
+                    foreach (int dele in arr.Reverse())
+                        mainCodeModule.DeleteLines(insertPos + dele - y - offset, 1);
+                }
+                //报告差异
+                if (warning.Length > 0)
+                {
+                    // The warnings collect every statement whose stored definition was missing,
+                    // and they are shown after the block is written.
+                    warning.Append("\r\n\r\n如果你知道如何定义它，可以联系作者，以便在新版中加入数据库。\r\n");
+                    MessageBox.Show(warning.ToString(), "友情提示：", MessageBoxButtons.OK);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Convert2Ptrsafe error:" + ex.Message, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+        }
+
+
+
+        #region util function
+
+        /// <summary>
+        /// Remove comments of current line,return the trimmed code part
+        /// </summary>
+        /// <param name="line"></param>
+        /// <returns></returns>
+        private string GetComment(string line, out string comment)
+        {
+            //in the quotation ,the "'" should be ignored
+            //eg.Public Declare Function SHGetPathFromIDListA Lib "shell32" (ByVal pidl As Long, ByVal pszPath As String) As Long'dd
+            bool inDoubleQuotes = false;
+            comment = "";
+            int counter = 0;
+            // Scans for the first apostrophe outside a double-quoted string. Everything from it on
+            // is returned in comment, and the code part is trimmed.
+            while (counter < line.Length)
+            {
+                if (!inDoubleQuotes)
+                {
+                    if (line[counter] == '\'')
+                    {
+                        // An apostrophe preceded by a backslash does not start a comment.
+                        if (counter == 0 || line[counter - 1] != '\\')
+                        {
+                            comment = line.Substring(counter, line.Length - counter);
+                            line = line.Substring(0, counter);
+                            break;
+                        }
+                    }
+                    else if (line[counter] == '"')
+                    {
+                        //when encountered start of quote we search for end of quote
+                        if (counter > 0 && line[counter - 1] != '\\')
+                            inDoubleQuotes = true;
+                    }
+                }
+                else if (line[counter] == '"' && counter > 0 && line[counter - 1] != '\\')
+                {
+                    inDoubleQuotes = false;
+                }
+                ++counter;
+            }
+
+            return line.Trim();
+        }
+        
+        /// <summary>
+        /// Is there line continuation character "_" at end of current line?
+        /// </summary>
+        /// <param name="line"></param>
+        /// <returns></returns>
+        private bool IsMoreLines(string line)
+        {
+            // Returns true only when the text, already trimmed by GetComment, ends in "_".
+            if (line.Length == 0) { return false; }
+            return line.EndsWith("_");
+        }
+
+        /// <summary>
+        /// Found "Declare" "Sub" And "Function"?
+        /// </summary>
+        /// <param name="line"></param>
+        /// <returns></returns>
+        private bool IsDeclaredStatement(string line)
+        {
+            line = line.ToLower();
+            if (line.Contains("declare "))
+            {
+                // Needs "declare " plus " sub " or " function " with spaces on both sides, so a
+                // Declare with a different layout returns false.
+                if (!(line.Contains(" sub ") || line.Contains(" function ")))//only is dklare string...without *sub*or*function*
+                    return false;
+                else
+                    return true;
+            }
+            else 
+                return false;
+        }
+
+        /// <summary>
+        /// Found libName for key.
+        /// </summary>
+        /// <param name="declareStatement"></param>
+        /// <returns></returns>
+        private string GetLibName(string declareStatement)
+        {
+            int startIndex, endIndex;
+            string libname;
+
+            // IndexOf returns -1 when " lib " is missing, so the zero check does not catch that
+            // case.
+            startIndex = declareStatement.ToLower().IndexOf(" lib ");
+            if (startIndex == 0) return string.Empty;
+
+            startIndex = startIndex + " lib ".Length;
+            endIndex = 0;
+            //strip lin deinfation:Declare PtrSafe Function SHGetPathFromIDListA Lib "shell32" (ByVal pidl As Long, ByVal pszPath As String) As Long
+            if (declareStatement.ToLower().Contains(" alias "))
+            {
+                // endIndex is a length, not an index. The library name runs up to " Alias " if
+                // present, otherwise up to the "(". Example: Lib "shell32" ( gives "shell32".
+                endIndex = declareStatement.ToLower().IndexOf(" alias ") - startIndex;
+            }
+            else
+            {
+                endIndex = declareStatement.ToLower().IndexOf("(", startIndex) - startIndex;
+            }
+
+            libname = declareStatement.ToLower().Substring(startIndex, endIndex).Replace("\"", "").Trim();//no " exists!
+            // A ".dll" suffix is stripped so both spellings produce the same key.
+            if (libname.EndsWith(".dll")) libname = libname.Substring(0, libname.Length - 4);
+            return libname;
+        }
+
+        /// <summary>
+        /// Found functionName for key.
+        /// </summary>
+        /// <param name="declareStatement"></param>
+        /// <returns></returns>
+        private string GetApiName(string declareStatement)
+        {
+            //Declare PtrSafe Function SHGetPathFromIDListA Lib "shell32" (ByVal pidl As Long, ByVal pszPath As String) As Long 
+
+            int StartIndex = 0;
+            int EndIndex = 0;
+            // The first "function", or failing that "sub", anywhere in the text sets the start.
+            // The returned name is always lower case.
+            if (declareStatement.ToLower().IndexOf("function") > 0)
+            {
+                StartIndex = declareStatement.ToLower().IndexOf("function") + "function".Length + 1; //跳过funtion
+            }
+            else if (declareStatement.ToLower().IndexOf("sub") > 0)
+            {
+                StartIndex = declareStatement.ToLower().IndexOf("sub") + "sub".Length + 1;
+            }
+
+            // The name runs from after the keyword and its space up to " Lib ". The result is
+            // empty when " Lib " comes before the start.
+            EndIndex = declareStatement.ToLower().IndexOf(" lib ") - StartIndex;
+            if (EndIndex > 0)
+            {
+                return declareStatement.ToLower().Substring(StartIndex, EndIndex).Trim();
+            }
+            else
+            {
+                return string.Empty;
+            }
+        }
+        #endregion
+    }
+}
