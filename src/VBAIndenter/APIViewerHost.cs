@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Drawing;
+using ApiTextFile = WVBAIndenter.ApiData;
 
 namespace VBAIndenter
 {
@@ -23,7 +24,7 @@ namespace VBAIndenter
         /// Subclasses the host window so the pane can follow its resizes; created once by
         /// InitListener.
         /// </summary>
-        private NativeWindowsHandleListener _addin32;
+        private VbaApi.SizeChangedWindow _addin32;
         private const int WM_KEYDOWN = 0x0100;
         #endregion
 
@@ -192,8 +193,8 @@ namespace VBAIndenter
         {
             if (_addin32 != null)
                 return;
-            _addin32 = new NativeWindowsHandleListener(handle);
-            _addin32.HandleResized += HandleResized;
+            _addin32 = new VbaApi.SizeChangedWindow(handle);
+            _addin32.SizeChanged2 += HandleResized;
             return;
         }
 
@@ -203,7 +204,7 @@ namespace VBAIndenter
         public void ReleaseNativeWindowsHandle()
         {
             if (_addin32 == null) return;
-            _addin32.HandleResized -= HandleResized;
+            _addin32.SizeChanged2 -= HandleResized;
             _addin32.ReleaseHandle();
         }
 
@@ -272,10 +273,10 @@ namespace VBAIndenter
         /// <summary>
         /// Returns true once the loader's dictionary is non-null; OK never goes back to false here.
         /// </summary>
-        internal bool IsInitialized(ApiTextLoader apitxt)
+        internal bool IsInitialized(VbaApi.ApiDatabase apitxt)
         {
             //data loaded
-            apiDic = apitxt.apiDic;
+            apiDic = apitxt.ApiInfos;
             if (apiDic != null)
             {
                 OK = true;
@@ -291,9 +292,9 @@ namespace VBAIndenter
         /// </summary>
         public void AdjustSize()
         {
-            IntPtr hostWin32 = API.WindowsAPI.GetParent(Handle);
-            API.RECT Hostsize = new API.RECT();
-            if (API.WindowsAPI.GetClientRect(hostWin32, ref Hostsize))
+            IntPtr hostWin32 = VbaApi.NativeMethods.GetParent(Handle);
+            VbaApi.NativeMethods.RECT Hostsize = new VbaApi.NativeMethods.RECT();
+            if (VbaApi.NativeMethods.GetClientRect(hostWin32, out Hostsize))
                 this.Size = new System.Drawing.Size(Hostsize.right - Hostsize.left, Hostsize.bottom - Hostsize.top);
             Invalidate();
         }

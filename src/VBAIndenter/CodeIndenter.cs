@@ -41,7 +41,7 @@ namespace VBAIndenter
         /// </summary>
         public int ArrangeBlankLines()
         {
-            CodeModule module = ai.agk.agy;
+            CodeModule module = VbaApi.VbeSession.Instance.CodePaneModule;
             if (module == null)
                 return 0;
             int lineCount = module.CountOfLines;
@@ -125,8 +125,8 @@ namespace VBAIndenter
                 int lineCount = 0;
                 VBComponents components = null;
                 CodeModule module = null;
-                ai host = ai.agk;
-                if (ai.agk.agy == null)
+                VbaApi.VbeSession host = VbaApi.VbeSession.Instance;
+                if (VbaApi.VbeSession.Instance.CodePaneModule == null)
                     return 0;
                 int result;
                 try
@@ -134,7 +134,7 @@ namespace VBAIndenter
                     switch (indentType)
                     {
                         case IndentType.CurrentProcedure:
-                            module = host.agv;
+                            module = host.SelectedCodeModule;
                             if (module == null)
                                 return 0;
                             int startLine;
@@ -143,7 +143,7 @@ namespace VBAIndenter
                             int endColumn;
                             // The procedure is chosen from the start line of the current selection
                             // in the code pane.
-                            ai.agk.agx.GetSelection(out startLine, out startColumn, out endLine, out endColumn);
+                            VbaApi.VbeSession.Instance.CachedCodePane.GetSelection(out startLine, out startColumn, out endLine, out endColumn);
                             vbext_ProcKind procKind;
                             string ProcName = module.get_ProcOfLine(startLine, out procKind);
                             if (ProcName != null)
@@ -227,14 +227,14 @@ namespace VBAIndenter
                             }
                             break;
                         case IndentType.CurrentModule:
-                            module = host.agv;
+                            module = host.SelectedCodeModule;
                             if (module == null)
                                 return 0;
                             this.IndentLines(module, 1, module.CountOfLines);
                             lineCount = module.CountOfLines;
                             break;
                         case IndentType.Project:
-                            components = host.ags;
+                            components = host.Components;
                             VBComponent pvObjectReference = null;
                             int componentIndex = 1;
                             // Components are indexed from 1. A component whose code module fails
@@ -249,7 +249,7 @@ namespace VBAIndenter
                                     {
                                         this.IndentLines(codeModule, 1, codeModule.CountOfLines);
                                         lineCount += codeModule.CountOfLines;
-                                        Marshal.ReleaseComObject(codeModule);
+                                        VbaApi.OleInterop.ReleaseComObject(codeModule);
                                     }
                                 }
                                 catch (Exception)
@@ -261,7 +261,7 @@ namespace VBAIndenter
                                     // after an error, so COM references are not held for the rest
                                     // of the session.
                                     if (pvObjectReference != null)
-                                        Marshal.ReleaseComObject(pvObjectReference);
+                                        VbaApi.OleInterop.ReleaseComObject(pvObjectReference);
                                 }
                                 ++componentIndex;
                             }

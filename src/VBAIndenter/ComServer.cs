@@ -11,7 +11,7 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
-using TypeModel;
+using static VBAIndenter.TypeModel;
 using System.Management;
 using VbaApi;
 
@@ -77,11 +77,11 @@ namespace VBAIndenter
         /// </summary>
         public void ReadCode2VBE(string Datastring)
         {
-            // Datastring must be XML for a VBACodePackage. Malformed XML gives null, and the
-            // method returns silently.
+            // Datastring must be XML for a VBACodePackage. Malformed XML gives a package
+            // with no CodeContent, and the method returns silently.
             byte[] requestPayload = Encoding.UTF8.GetBytes(Datastring);
             VBACodePackage package = this.XmlDeserializer<VBACodePackage>(requestPayload);
-            if (package == null || string.IsNullOrEmpty(package.CodeContent)) return;
+            if (string.IsNullOrEmpty(package.CodeContent)) return;
             // C# packages are ignored without any message.
             if (package.CodeType == CodeType.CSharp) return;
             if (null == VbeSession.Instance.CodePaneModule)
@@ -184,7 +184,7 @@ namespace VBAIndenter
                                         // Each component wrapper is released as soon as it is
                                         // checked, so the editor does not hold extra references.
                                         if (null != vbo)
-                                            Marshal.ReleaseComObject(vbo);
+                                            OleInterop.ReleaseComObject(vbo);
                                     }
                                     if (!isUnique) break;
                                 }
@@ -200,7 +200,7 @@ namespace VBAIndenter
                                             vbc.Name = newName;
                                             CodeModule cm = vbc.CodeModule;
                                             cm.AddFromString(code_str);
-                                            Marshal.ReleaseComObject(cm);
+                                            OleInterop.ReleaseComObject(cm);
                                         }
                                         else
                                         {
@@ -208,7 +208,7 @@ namespace VBAIndenter
                                             vbc.Name = newName;
                                             CodeModule cm2 = vbc.CodeModule;
                                             cm2.AddFromString(code_str);
-                                            Marshal.ReleaseComObject(cm2);
+                                            OleInterop.ReleaseComObject(cm2);
                                         }
                                     }
                                     catch (Exception e)
@@ -218,7 +218,7 @@ namespace VBAIndenter
                                     finally
                                     {
                                         if (null != vbc)
-                                            Marshal.ReleaseComObject(vbc);
+                                            OleInterop.ReleaseComObject(vbc);
                                     }
                                 }
                                 else

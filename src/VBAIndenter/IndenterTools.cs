@@ -52,17 +52,17 @@ namespace VBAIndenter
         /// Checks the selected API declaration against the database and offers to insert the database's statement.
         /// </summary>
         /// <param name="apitxt"></param>
-        public void FN_VBE_ApiPattern(ApiFile apitxt)
+        public void FN_VBE_ApiPattern(VbaApi.ApiDatabase apitxt)
         {
-            var vbProject = App.CurrentVbProject;
-            CodePane codePane = vbProject.GetActiveCodePane();
+            var vbProject = VbaApi.VbeSession.Instance;
+            CodePane codePane = vbProject.FetchActiveCodePane();
             if (codePane == null) return;
 
             CodeModule mainCodeModule;
             try
             {
                 // The code module is the container of the code.
-                mainCodeModule = vbProject.ActiveCodeModule;
+                mainCodeModule = vbProject.SelectedCodeModule;
                 if (mainCodeModule == null) return;
 
                 int yy=0, xx=0, y = 0, x = 0;
@@ -154,9 +154,9 @@ namespace VBAIndenter
                 bool found = false;
 
                 string newVBEStatement = string.Empty;
-                if (apitxt.ApiConvertTable.ContainsKey(yuan_key))
+                if (apitxt.ApiInfos.ContainsKey(yuan_key))
                 {
-                    var newContent = apitxt.ApiConvertTable[yuan_key];
+                    var newContent = apitxt.ApiInfos[yuan_key];
                     if (isPtrSafe)
                         newVBEStatement = prefix + newContent.VBPtrSafeContents;
                     else
@@ -201,17 +201,17 @@ namespace VBAIndenter
         /// </summary>
         /// <param name="apitxt"></param>
         /// <param name="isFixOriginalCode"></param>
-        public void FN_VBE_ApiPtrsafePattern(ApiFile apitxt, bool isFixOriginalCode)
+        public void FN_VBE_ApiPtrsafePattern(VbaApi.ApiDatabase apitxt, bool isFixOriginalCode)
         {
-            var vbProject = App.CurrentVbProject;
-            var codePane = vbProject.GetActiveCodePane();
+            var vbProject = VbaApi.VbeSession.Instance;
+            var codePane = vbProject.FetchActiveCodePane();
             if (codePane == null) return;
 
             CodeModule mainCodeModule;
 
             try
             {
-                mainCodeModule = vbProject.ActiveCodeModule;
+                mainCodeModule = vbProject.SelectedCodeModule;
                 if (mainCodeModule == null) return;
 
                 //Get the selection in the Visual Basic Editor.
@@ -331,19 +331,19 @@ namespace VBAIndenter
                     {
                         if (isFixOriginalCode == false) 
                             lstAPI64.Add(resTemp);
-                        if (apitxt.ApiConvertTable.ContainsKey(name_k))
+                        if (apitxt.ApiInfos.ContainsKey(name_k))
                         {
                             if (isFixOriginalCode)
                             {
-                                if (apitxt.ApiConvertTable[name_k].VBPtrSafeContents != null && apitxt.ApiConvertTable[name_k].VBPtrSafeContents.Length > 0)
-                                    lstAPI64.Add(prefix + apitxt.ApiConvertTable[name_k].VBPtrSafeContents);
+                                if (apitxt.ApiInfos[name_k].VBPtrSafeContents != null && apitxt.ApiInfos[name_k].VBPtrSafeContents.Length > 0)
+                                    lstAPI64.Add(prefix + apitxt.ApiInfos[name_k].VBPtrSafeContents);
                                 else
                                 {
                                     lstAPI64.Add(resTemp);
                                     warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", shortFun);
                                 }
                             }
-                            lstAPI32.Add(prefix + apitxt.ApiConvertTable[name_k].VBContents);
+                            lstAPI32.Add(prefix + apitxt.ApiInfos[name_k].VBContents);
                         }
                         else
                         {
@@ -355,12 +355,12 @@ namespace VBAIndenter
                     {
                         if (isFixOriginalCode == false)
                             lstAPI32.Add(resTemp);
-                        if (apitxt.ApiConvertTable.ContainsKey(name_k))
+                        if (apitxt.ApiInfos.ContainsKey(name_k))
                         {
                             if (isFixOriginalCode)
                             {
-                                if (apitxt.ApiConvertTable[name_k].VBContents != null && apitxt.ApiConvertTable[name_k].VBContents.Length > 0)
-                                    lstAPI32.Add(prefix + apitxt.ApiConvertTable[name_k].VBContents);
+                                if (apitxt.ApiInfos[name_k].VBContents != null && apitxt.ApiInfos[name_k].VBContents.Length > 0)
+                                    lstAPI32.Add(prefix + apitxt.ApiInfos[name_k].VBContents);
                                 else
                                 {
                                     lstAPI32.Add(resTemp);
@@ -368,7 +368,7 @@ namespace VBAIndenter
                                 }
                             }
                             // This can add an empty or null stored 64-bit text without a warning.
-                            lstAPI64.Add(prefix + apitxt.ApiConvertTable[name_k].VBPtrSafeContents);
+                            lstAPI64.Add(prefix + apitxt.ApiInfos[name_k].VBPtrSafeContents);
                         }
                         else
                         {
@@ -425,7 +425,7 @@ namespace VBAIndenter
                     ++insertPos;
 
                     // The caret moves to the start of the new block.
-                    App.CurrentVbProject.GetActiveCodePane().SetSelection(y + offset, 1, y + offset, 1);
+                    VbaApi.VbeSession.Instance.FetchActiveCodePane().SetSelection(y + offset, 1, y + offset, 1);
 
                     int[] arr = forReaload.ToArray();
                     foreach (int dele in arr.Reverse())

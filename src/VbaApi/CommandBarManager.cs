@@ -334,7 +334,7 @@ namespace VbaApi
                                     break;
                             }
                         }
-                        Marshal.ReleaseComObject(cl);
+                        OleInterop.ReleaseComObject(cl);
                         // Hiding and showing the popup around the caption change makes the host
                         // redraw it, in the same way as the button case below.
                         popup.Visible = false;
@@ -354,8 +354,8 @@ namespace VbaApi
                     }
                 }
                 // Releases this iteration's wrappers. Neither object may be used after this point.
-                Marshal.ReleaseComObject(command);
-                Marshal.ReleaseComObject(ctrls);
+                OleInterop.ReleaseComObject(command);
+                OleInterop.ReleaseComObject(ctrls);
             }
         }
         //遍历命令栏下所有子菜单
@@ -406,8 +406,8 @@ namespace VbaApi
                         // Edit boxes hold user text and are left unchanged.
                         break;
                 }
-                Marshal.ReleaseComObject(command);
-                Marshal.ReleaseComObject(ctrls);
+                OleInterop.ReleaseComObject(command);
+                OleInterop.ReleaseComObject(ctrls);
             }
         }
         /// <summary>
@@ -453,9 +453,9 @@ namespace VbaApi
                     case MsoControlType.msoControlEdit:
                         break;
                 }
-                Marshal.ReleaseComObject(item);
+                OleInterop.ReleaseComObject(item);
             }
-            Marshal.ReleaseComObject(cl);
+            OleInterop.ReleaseComObject(cl);
             // Runs after cl has been released. This reads Tag from the popup itself, not from the
             // released collection.
             popup.Caption = localizer.GetText(popup.Tag, "");
@@ -505,7 +505,7 @@ namespace VbaApi
             System.IntPtr pointer = Marshal.GetIUnknownForObject(comObject);
             Marshal.GetObjectForIUnknown(pointer);
             Marshal.Release(pointer);
-            return Marshal.ReleaseComObject(comObject);
+            return OleInterop.ReleaseComObject(comObject);
         }
         #endregion
     }

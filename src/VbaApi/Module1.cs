@@ -108,112 +108,112 @@ namespace VbaApi
 
             if (toolsBar != null)
             {
-                Marshal.ReleaseComObject(toolsBar);
+                OleInterop.ReleaseComObject(toolsBar);
             }
 
             toolsBar = null;
 
             if (codeWindowBar != null)
             {
-                Marshal.ReleaseComObject(codeWindowBar);
+                OleInterop.ReleaseComObject(codeWindowBar);
             }
 
             codeWindowBar = null;
 
             if (breakCodeWindowBar != null)
             {
-                Marshal.ReleaseComObject(breakCodeWindowBar);
+                OleInterop.ReleaseComObject(breakCodeWindowBar);
             }
 
             breakCodeWindowBar = null;
 
             if (commandBars != null)
             {
-                Marshal.ReleaseComObject(commandBars);
+                OleInterop.ReleaseComObject(commandBars);
             }
 
             commandBars = null;
 
             if (selectedComponent != null)
             {
-                Marshal.ReleaseComObject(selectedComponent);
+                OleInterop.ReleaseComObject(selectedComponent);
             }
 
             selectedComponent = null;
 
             if (components != null)
             {
-                Marshal.ReleaseComObject(components);
+                OleInterop.ReleaseComObject(components);
             }
 
             components = null;
 
             if (codePaneModule != null)
             {
-                Marshal.ReleaseComObject(codePaneModule);
+                OleInterop.ReleaseComObject(codePaneModule);
             }
 
             codePaneModule = null;
 
             if (activeCodePane != null)
             {
-                Marshal.ReleaseComObject(activeCodePane);
+                OleInterop.ReleaseComObject(activeCodePane);
             }
 
             activeCodePane = null;
 
             if (codePanes != null)
             {
-                Marshal.ReleaseComObject(codePanes);
+                OleInterop.ReleaseComObject(codePanes);
             }
 
             codePanes = null;
 
             if (activeProject != null)
             {
-                Marshal.ReleaseComObject(activeProject);
+                OleInterop.ReleaseComObject(activeProject);
             }
 
             activeProject = null;
 
             if (projects != null)
             {
-                Marshal.ReleaseComObject(projects);
+                OleInterop.ReleaseComObject(projects);
             }
 
             projects = null;
 
             if (activeWindow != null)
             {
-                Marshal.ReleaseComObject(activeWindow);
+                OleInterop.ReleaseComObject(activeWindow);
             }
 
             activeWindow = null;
 
             if (mainWindow != null)
             {
-                Marshal.ReleaseComObject(mainWindow);
+                OleInterop.ReleaseComObject(mainWindow);
             }
 
             mainWindow = null;
 
             if (selectedCodeModule != null)
             {
-                Marshal.ReleaseComObject(selectedCodeModule);
+                OleInterop.ReleaseComObject(selectedCodeModule);
             }
 
             selectedCodeModule = null;
 
             if (addIns != null)
             {
-                Marshal.ReleaseComObject(addIns);
+                OleInterop.ReleaseComObject(addIns);
             }
 
             addIns = null;
 
             if (application != null)
             {
-                Marshal.ReleaseComObject(application);
+                OleInterop.ReleaseComObject(application);
             }
 
             application = null;
@@ -260,7 +260,7 @@ namespace VbaApi
             {
                 if (activeMenuBar != null)
                 {
-                    Marshal.ReleaseComObject(activeMenuBar);
+                    OleInterop.ReleaseComObject(activeMenuBar);
                 }
 
                 if (CommandBarCollection == null)
@@ -339,7 +339,7 @@ namespace VbaApi
             {
                 if (codePanes != null)
                 {
-                    Marshal.ReleaseComObject(codePanes);
+                    OleInterop.ReleaseComObject(codePanes);
                 }
 
                 if (application == null)
@@ -358,7 +358,7 @@ namespace VbaApi
             {
                 if (projects != null)
                 {
-                    Marshal.ReleaseComObject(projects);
+                    OleInterop.ReleaseComObject(projects);
                 }
 
                 if (application == null)
@@ -381,7 +381,7 @@ namespace VbaApi
             {
                 if (components != null)
                 {
-                    Marshal.ReleaseComObject(components);
+                    OleInterop.ReleaseComObject(components);
                 }
 
                 if (FetchActiveProject() == null)
@@ -412,7 +412,7 @@ namespace VbaApi
             {
                 if (selectedComponent != null)
                 {
-                    Marshal.ReleaseComObject(selectedComponent);
+                    OleInterop.ReleaseComObject(selectedComponent);
                 }
 
                 if (application == null)
@@ -435,7 +435,7 @@ namespace VbaApi
             {
                 if (selectedCodeModule != null)
                 {
-                    Marshal.ReleaseComObject(selectedCodeModule);
+                    OleInterop.ReleaseComObject(selectedCodeModule);
                 }
 
                 if (SelectedComponent == null)
@@ -454,7 +454,7 @@ namespace VbaApi
             {
                 if (activeWindow != null)
                 {
-                    Marshal.ReleaseComObject(activeWindow);
+                    OleInterop.ReleaseComObject(activeWindow);
                 }
 
                 if (application == null)
@@ -489,7 +489,7 @@ namespace VbaApi
             {
                 if (codePaneModule != null)
                 {
-                    Marshal.ReleaseComObject(codePaneModule);
+                    OleInterop.ReleaseComObject(codePaneModule);
                 }
 
                 if (FetchActiveCodePane() == null)
@@ -604,7 +604,7 @@ namespace VbaApi
         {
             if (activeCodePane != null)
             {
-                Marshal.ReleaseComObject(activeCodePane);
+                OleInterop.ReleaseComObject(activeCodePane);
             }
 
             if (application == null)
@@ -620,7 +620,7 @@ namespace VbaApi
         {
             if (activeProject != null)
             {
-                Marshal.ReleaseComObject(activeProject);
+                OleInterop.ReleaseComObject(activeProject);
             }
 
             if (application == null)
@@ -694,9 +694,9 @@ namespace VbaApi
             var text4 = versionInfo.FileVersion;
             return new HostInfo
             {
-                afj = text3,
-                afn = flag,
-                afm = text4
+                Name = text3,
+                Is64Bit = flag,
+                FileVersion = text4
             };
         }
     }
@@ -726,6 +726,11 @@ namespace VbaApi
             {
                 instance = value;
             }
+        }
+
+        static ProjectsWatcher()
+        {
+            Instance = new ProjectsWatcher();
         }
 
         /// <summary>

@@ -27,5 +27,14 @@ namespace VbaApi
         /// </summary>
         [DllImport("Ole32.Dll")]
         internal static extern int CreateBindCtx(int reserved, out IBindCtx bindCtx);
+
+        /// <summary>
+        /// Releases a COM wrapper. Any other object, such as a managed object that a host hands
+        /// out, is no wrapper and is left alone; 0 comes back for it.
+        /// </summary>
+        internal static int ReleaseComObject(object comObject)
+        {
+            return Marshal.IsComObject(comObject) ? Marshal.ReleaseComObject(comObject) : 0;
+        }
     };
 }

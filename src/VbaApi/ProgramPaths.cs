@@ -67,21 +67,21 @@ internal static class ProgramPaths
 	{
 		try
 		{
-			DataDirectory = 瞌.aam.Invoke(睼.Concat.Invoke(瞅.zo.Invoke("AppData"), Path.DirectorySeparatorChar.ToString()), "VBAIndenter", Path.DirectorySeparatorChar.ToString());
-			if (!睺.yn.Invoke(DataDirectory))
+			DataDirectory = string.Concat(string.Concat(Environment.GetEnvironmentVariable("AppData"), Path.DirectorySeparatorChar.ToString()), "VBAIndenter", Path.DirectorySeparatorChar.ToString());
+			if (!Directory.Exists(DataDirectory))
 			{
-				睽.yv.Invoke(DataDirectory);
+				Directory.CreateDirectory(DataDirectory);
 			}
 			// Plain concatenation relies on DataDirectory ending in a separator, e.g.
 			// "...\VBAIndenter\" gives "...\VBAIndenter\Logs\". The logs folder is not created
 			// here.
 			LogsDirectory = DataDirectory + "Logs" + Path.DirectorySeparatorChar;
 			// Config.ini lies directly inside DataDirectory.
-			ConfigFilePath = 睼.Concat.Invoke(DataDirectory, "Config.ini");
+			ConfigFilePath = string.Concat(DataDirectory, "Config.ini");
 		}
 		catch (Exception failExp)
 		{
-			瞗.WriteLine.Invoke(瞌.aam.Invoke("初始化程序配置失败！", 睻.yr.Invoke(), 瞋.zz.Invoke(failExp)));
+			Trace.WriteLine(string.Concat("初始化程序配置失败！", Environment.NewLine, failExp.ToString()));
 		}
 	}
 }

@@ -60,7 +60,7 @@ namespace VBAIndenter.Helpers
         /// </summary>
         public virtual void CreateKey()
         {
-            if (瞉.zw.Invoke(_subKey, string.Empty) || _subKey == null)
+            if (_subKey == string.Empty || _subKey == null)
             {
                 return;
             }
@@ -74,7 +74,7 @@ namespace VBAIndenter.Helpers
 
         public virtual void CreateKey(string subKey)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return;
             }
@@ -92,7 +92,7 @@ namespace VBAIndenter.Helpers
         /// </summary>
         public virtual void CreateKey(RegDomain regDomain)
         {
-            if (瞉.zw.Invoke(_subKey, string.Empty) || _subKey == null)
+            if (_subKey == string.Empty || _subKey == null)
             {
                 return;
             }
@@ -106,7 +106,7 @@ namespace VBAIndenter.Helpers
 
         public virtual void CreateKey(string subKey, RegDomain regDomain)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return;
             }
@@ -124,7 +124,7 @@ namespace VBAIndenter.Helpers
         /// </summary>
         public virtual bool KeyExists()
         {
-            if (瞉.zw.Invoke(_subKey, string.Empty) || _subKey == null)
+            if (_subKey == string.Empty || _subKey == null)
             {
                 return false;
             }
@@ -134,7 +134,7 @@ namespace VBAIndenter.Helpers
 
         public virtual bool KeyExists(string subKey)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return false;
             }
@@ -144,7 +144,7 @@ namespace VBAIndenter.Helpers
 
         public virtual bool KeyExists(RegDomain regDomain)
         {
-            if (瞉.zw.Invoke(_subKey, string.Empty) || _subKey == null)
+            if (_subKey == string.Empty || _subKey == null)
             {
                 return false;
             }
@@ -154,7 +154,7 @@ namespace VBAIndenter.Helpers
 
         public virtual bool KeyExists(string subKey, RegDomain regDomain)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return false;
             }
@@ -169,7 +169,7 @@ namespace VBAIndenter.Helpers
         public virtual bool DeleteKey()
         {
             bool flag = false;
-            if (瞉.zw.Invoke(_subKey, string.Empty) || _subKey == null)
+            if (_subKey == string.Empty || _subKey == null)
             {
                 return false;
             }
@@ -180,7 +180,7 @@ namespace VBAIndenter.Helpers
                 {
                     // The root handle stays open until after the delete attempt, because the
                     // delete is issued against it.
-                    瞆.zs.Invoke(registryKey, _subKey);
+                    registryKey.DeleteSubKeyTree(_subKey);
                     flag = true;
                 }
                 catch
@@ -195,7 +195,7 @@ namespace VBAIndenter.Helpers
         public virtual bool DeleteKey(string subKey)
         {
             bool flag = false;
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return false;
             }
@@ -204,7 +204,7 @@ namespace VBAIndenter.Helpers
             {
                 try
                 {
-                    瞆.zs.Invoke(registryKey, subKey);
+                    registryKey.DeleteSubKeyTree(subKey);
                     flag = true;
                 }
                 catch
@@ -219,7 +219,7 @@ namespace VBAIndenter.Helpers
         public virtual bool DeleteKey(string subKey, RegDomain regDomain)
         {
             bool flag = false;
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return false;
             }
@@ -228,7 +228,7 @@ namespace VBAIndenter.Helpers
             {
                 try
                 {
-                    瞆.zs.Invoke(registryKey, subKey);
+                    registryKey.DeleteSubKeyTree(subKey);
                     flag = true;
                 }
                 catch
@@ -247,18 +247,18 @@ namespace VBAIndenter.Helpers
         public virtual bool ValueExists()
         {
             bool result = default(bool);
-            if (瞉.zw.Invoke(_valueName, string.Empty) || _valueName == null)
+            if (_valueName == string.Empty || _valueName == null)
             {
                 return false;
             }
             if (KeyExists())
             {
                 RegistryKey registryKey = OpenKey();
-                string[] array = 矇.adm.Invoke(registryKey);
+                string[] array = registryKey.GetValueNames();
                 for (int i = 0; i < array.Length; i++)
                 {
                     string value = array[i];
-                    if (矈.adn.Invoke(value, _valueName, true) == 0)
+                    if (string.Compare(value, _valueName, true) == 0)
                     {
                         result = true;
                         break;
@@ -272,18 +272,18 @@ namespace VBAIndenter.Helpers
         public virtual bool ValueExists(string name)
         {
             bool result = default(bool);
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return false;
             }
             if (KeyExists())
             {
                 RegistryKey registryKey = OpenKey();
-                string[] array = 矇.adm.Invoke(registryKey);
+                string[] array = registryKey.GetValueNames();
                 for (int i = 0; i < array.Length; i++)
                 {
                     string value = array[i];
-                    if (矈.adn.Invoke(value, name, true) == 0)
+                    if (string.Compare(value, name, true) == 0)
                     {
                         result = true;
                         break;
@@ -300,18 +300,18 @@ namespace VBAIndenter.Helpers
         public virtual bool ValueExists(string name, string subKey)
         {
             bool result = default(bool);
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return false;
             }
             if (KeyExists(subKey))
             {
                 RegistryKey registryKey = OpenKey(subKey);
-                string[] array = 矇.adm.Invoke(registryKey);
+                string[] array = registryKey.GetValueNames();
                 for (int i = 0; i < array.Length; i++)
                 {
                     string value = array[i];
-                    if (矈.adn.Invoke(value, name, true) == 0)
+                    if (string.Compare(value, name, true) == 0)
                     {
                         result = true;
                         break;
@@ -325,18 +325,18 @@ namespace VBAIndenter.Helpers
         public virtual bool ValueExists(string name, string subKey, RegDomain regDomain)
         {
             bool result = default(bool);
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return false;
             }
             if (KeyExists(subKey, regDomain))
             {
                 RegistryKey registryKey = OpenKey(subKey, regDomain);
-                string[] array = 矇.adm.Invoke(registryKey);
+                string[] array = registryKey.GetValueNames();
                 for (int i = 0; i < array.Length; i++)
                 {
                     string value = array[i];
-                    if (矈.adn.Invoke(value, name, true) == 0)
+                    if (string.Compare(value, name, true) == 0)
                     {
                         result = true;
                         break;
@@ -355,7 +355,7 @@ namespace VBAIndenter.Helpers
         public virtual bool WriteValue(object content)
         {
             bool flag = false;
-            if (瞉.zw.Invoke(_valueName, string.Empty) || _valueName == null)
+            if (_valueName == string.Empty || _valueName == null)
             {
                 return false;
             }
@@ -374,7 +374,7 @@ namespace VBAIndenter.Helpers
             {
                 try
                 {
-                    矉.ado.Invoke(registryKey, _valueName, content);
+                    registryKey.SetValue(_valueName, content);
                     flag = true;
                 }
                 catch
@@ -385,18 +385,18 @@ namespace VBAIndenter.Helpers
             }
             finally
             {
-                睾.zb.Invoke(registryKey);
+                registryKey.Close();
             }
         }
 
         /// <summary>
         /// Like WriteValue(object), but the value name is passed in. A failed write is handed to
-        /// 瞋.zz before returning false.
+        /// ex.ToString() before returning false.
         /// </summary>
         public virtual bool WriteValue(string name, object content)
         {
             bool flag = false;
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return false;
             }
@@ -413,19 +413,19 @@ namespace VBAIndenter.Helpers
             {
                 try
                 {
-                    矉.ado.Invoke(registryKey, name, content);
+                    registryKey.SetValue(name, content);
                     flag = true;
                 }
                 catch (System.Exception ex)
                 {
-                    瞋.zz.Invoke(ex);
+                    ex.ToString();
                     flag = false;
                 }
                 return flag;
             }
             finally
             {
-                睾.zb.Invoke(registryKey);
+                registryKey.Close();
             }
         }
 
@@ -436,7 +436,7 @@ namespace VBAIndenter.Helpers
         public virtual bool WriteValue(string name, object content, RegValueKind regValueKind)
         {
             bool flag = false;
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return false;
             }
@@ -453,7 +453,7 @@ namespace VBAIndenter.Helpers
             {
                 try
                 {
-                    矊.adp.Invoke(registryKey, name, content, ToRegistryValueKind(regValueKind));
+                    registryKey.SetValue(name, content, ToRegistryValueKind(regValueKind));
                     flag = true;
                 }
                 catch
@@ -464,7 +464,7 @@ namespace VBAIndenter.Helpers
             }
             finally
             {
-                睾.zb.Invoke(registryKey);
+                registryKey.Close();
             }
         }
 
@@ -474,7 +474,7 @@ namespace VBAIndenter.Helpers
         /// </summary>
         public virtual object ReadValue()
         {
-            if (瞉.zw.Invoke(_valueName, string.Empty) || _valueName == null)
+            if (_valueName == string.Empty || _valueName == null)
             {
                 return null;
             }
@@ -495,7 +495,7 @@ namespace VBAIndenter.Helpers
 
         public virtual object ReadValue(string name)
         {
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return null;
             }
@@ -517,7 +517,7 @@ namespace VBAIndenter.Helpers
         /// </summary>
         public virtual object ReadValue(string name, string subKey)
         {
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return null;
             }
@@ -536,7 +536,7 @@ namespace VBAIndenter.Helpers
 
         public virtual object ReadValue(string name, string subKey, RegDomain regDomain)
         {
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return null;
             }
@@ -561,7 +561,7 @@ namespace VBAIndenter.Helpers
         {
             bool flag = false;
             RegistryKey registryKey;
-            if (瞉.zw.Invoke(_valueName, string.Empty) || _valueName == null)
+            if (_valueName == string.Empty || _valueName == null)
             {
                 return false;
             }
@@ -572,7 +572,7 @@ namespace VBAIndenter.Helpers
                 {
                     try
                     {
-                        瞆.zt.Invoke(registryKey, _valueName);
+                        registryKey.DeleteValue(_valueName);
                         flag = true;
                     }
                     catch
@@ -581,7 +581,7 @@ namespace VBAIndenter.Helpers
                     }
                     finally
                     {
-                        睾.zb.Invoke(registryKey);
+                        registryKey.Close();
                     }
                 }
             }
@@ -592,7 +592,7 @@ namespace VBAIndenter.Helpers
         {
             bool flag = false;
             RegistryKey registryKey;
-            if (瞉.zw.Invoke(name, string.Empty) || name == null)
+            if (name == string.Empty || name == null)
             {
                 return false;
             }
@@ -603,7 +603,7 @@ namespace VBAIndenter.Helpers
                 {
                     try
                     {
-                        瞆.zt.Invoke(registryKey, name);
+                        registryKey.DeleteValue(name);
                         flag = true;
                     }
                     catch
@@ -612,7 +612,7 @@ namespace VBAIndenter.Helpers
                     }
                     finally
                     {
-                        睾.zb.Invoke(registryKey);
+                        registryKey.Close();
                     }
                 }
             }
@@ -627,7 +627,7 @@ namespace VBAIndenter.Helpers
         {
             bool flag = false;
             RegistryKey registryKey;
-            if (瞉.zw.Invoke(name, string.Empty) || name == null || 瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (name == string.Empty || name == null || subKey == string.Empty || subKey == null)
             {
                 return false;
             }
@@ -638,7 +638,7 @@ namespace VBAIndenter.Helpers
                 {
                     try
                     {
-                        瞆.zt.Invoke(registryKey, name);
+                        registryKey.DeleteValue(name);
                         flag = true;
                     }
                     catch
@@ -647,7 +647,7 @@ namespace VBAIndenter.Helpers
                     }
                     finally
                     {
-                        睾.zb.Invoke(registryKey);
+                        registryKey.Close();
                     }
                 }
             }
@@ -658,7 +658,7 @@ namespace VBAIndenter.Helpers
         {
             bool flag = false;
             RegistryKey registryKey;
-            if (瞉.zw.Invoke(name, string.Empty) || name == null || 瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (name == string.Empty || name == null || subKey == string.Empty || subKey == null)
             {
                 return false;
             }
@@ -669,7 +669,7 @@ namespace VBAIndenter.Helpers
                 {
                     try
                     {
-                        瞆.zt.Invoke(registryKey, name);
+                        registryKey.DeleteValue(name);
                         flag = true;
                     }
                     catch
@@ -678,7 +678,7 @@ namespace VBAIndenter.Helpers
                     }
                     finally
                     {
-                        睾.zb.Invoke(registryKey);
+                        registryKey.Close();
                     }
                 }
             }
@@ -730,13 +730,13 @@ namespace VBAIndenter.Helpers
         /// </summary>
         protected virtual RegistryKey OpenKey()
         {
-            if (瞉.zw.Invoke(_subKey, string.Empty) || _subKey == null)
+            if (_subKey == string.Empty || _subKey == null)
             {
                 return null;
             }
             RegistryKey registryKey = GetRootKey(_domain);
             RegistryKey result = registryKey.OpenSubKey(_subKey);
-            睾.zb.Invoke(registryKey);
+            registryKey.Close();
             return result;
         }
 
@@ -746,13 +746,13 @@ namespace VBAIndenter.Helpers
         /// </summary>
         protected virtual RegistryKey OpenKey(bool writable)
         {
-            if (瞉.zw.Invoke(_subKey, string.Empty) || _subKey == null)
+            if (_subKey == string.Empty || _subKey == null)
             {
                 return null;
             }
             RegistryKey registryKey = GetRootKey(_domain);
             RegistryKey result = registryKey.OpenSubKey(_subKey, writable);
-            睾.zb.Invoke(registryKey);
+            registryKey.Close();
             return result;
         }
 
@@ -761,25 +761,25 @@ namespace VBAIndenter.Helpers
         /// </summary>
         protected virtual RegistryKey OpenKey(string subKey)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return null;
             }
             RegistryKey registryKey = GetRootKey(_domain);
             RegistryKey result = registryKey.OpenSubKey(subKey);
-            睾.zb.Invoke(registryKey);
+            registryKey.Close();
             return result;
         }
 
         protected virtual RegistryKey OpenKey(string subKey, bool writable)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return null;
             }
             RegistryKey registryKey = GetRootKey(_domain);
             RegistryKey result = registryKey.OpenSubKey(subKey, writable);
-            睾.zb.Invoke(registryKey);
+            registryKey.Close();
             return result;
         }
 
@@ -789,25 +789,25 @@ namespace VBAIndenter.Helpers
         /// </summary>
         protected virtual RegistryKey OpenKey(string subKey, RegDomain regDomain)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return null;
             }
             RegistryKey registryKey = GetRootKey(regDomain);
             RegistryKey result = registryKey.OpenSubKey(subKey);
-            睾.zb.Invoke(registryKey);
+            registryKey.Close();
             return result;
         }
 
         protected virtual RegistryKey OpenKey(string subKey, RegDomain regDomain, bool writable)
         {
-            if (瞉.zw.Invoke(subKey, string.Empty) || subKey == null)
+            if (subKey == string.Empty || subKey == null)
             {
                 return null;
             }
             RegistryKey registryKey = GetRootKey(regDomain);
             RegistryKey result = registryKey.OpenSubKey(subKey, writable);
-            睾.zb.Invoke(registryKey);
+            registryKey.Close();
             return result;
         }
     }

@@ -7,7 +7,6 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // Indicates the language extension category to which a component belongs.
     // </summary>
-    [TypeIdentifier("0002e157-0000-0000-c000-000000000046", "Microsoft.Vbe.Interop.vbext_ComponentType")]
     [Guid("BE39F3D5-1B13-11D0-887F-00A0C90F2744")]
     public enum vbext_ComponentType
     {
@@ -25,7 +24,6 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // Defines the possible procedure types that can be requested or returned.
     // </summary>
-    [TypeIdentifier("0002e157-0000-0000-c000-000000000046", "Microsoft.Vbe.Interop.vbext_ProcKind")]
     public enum vbext_ProcKind
     {
         /// <summary>
@@ -41,7 +39,6 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // Specifies the protection state of the project.
     // </summary>
-    [TypeIdentifier("0002e157-0000-0000-c000-000000000046", "Microsoft.Vbe.Interop.vbext_ProjectProtection")]
     [Guid("0002E129-0000-0000-C000-000000000046")]
     public enum vbext_ProjectProtection
     {
@@ -52,7 +49,6 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // Returns or sets the current state of a window.
     // </summary>
-    [TypeIdentifier("0002e157-0000-0000-c000-000000000046", "Microsoft.Vbe.Interop.vbext_WindowState")]
     [Guid("BE39F3DC-1B13-11D0-887F-00A0C90F2744")]
     public enum vbext_WindowState
     {
@@ -64,7 +60,6 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // Represents an editor component within the Visual Basic development environment.
     // </summary>
-    [TypeIdentifier]
     [Guid("0002E16E-0000-0000-C000-000000000046")]
     [ComImport()]
     public interface _CodeModule
@@ -174,7 +169,6 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // Contains events logged in the CommandBarControl collection.
     // </summary>
-    [TypeIdentifier]
     [Guid("0002E131-0000-0000-C000-000000000046")]
     [ComImport()]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
@@ -192,13 +186,11 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // This member handles the events defined in the _dispCommandBarControlEvents.ClickEvent interface.
     // </summary>
-    [TypeIdentifier("0002e157-0000-0000-c000-000000000046", "Microsoft.Vbe.Interop._dispCommandBarControlEvents_ClickEventHandler")]
     public delegate void _dispCommandBarControlEvents_ClickEventHandler([In] [MarshalAs(UnmanagedType.IDispatch)] object CommandBarControl, [In] ref bool handled, [In] ref bool CancelDefault);
 
     // <summary>
     // The VBComponentsEvents interface defines events for projects that support VBComponents.
     // </summary>
-    [TypeIdentifier]
     [Guid("0002E116-0000-0000-C000-000000000046")]
     [ComImport()]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
@@ -236,7 +228,6 @@ namespace Microsoft.Vbe.Interop
     // <summary>
     // Contains events logged in the VBProjects collection.
     // </summary>
-    [TypeIdentifier]
     [Guid("0002E103-0000-0000-C000-000000000046")]
     [ComImport()]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
