@@ -14,7 +14,7 @@ namespace VBAIndenter.Tests
             var editor = Program.Build();
             var menuBar = (Bar)editor.Bars.ActiveMenuBar;
             var addIn = Program.Load(editor);
-            var popup = Assert.IsType<Popup>(Assert.Single(menuBar.Items));
+            var popup = Assert.IsType<BarPopup>(Assert.Single(menuBar.Items));
             Assert.Equal("VBAIndenter", popup.Caption);
             Assert.Equal(new[] { "Indent Procedure", "Indent Module", "Indent Project", "Arrange Blank Lines", "Check API Declaration", "Convert to PtrSafe", "Convert to PtrSafe (fix original)", "API Viewer" }, popup.Bar.Items.Select(c => c.Caption));
             Assert.All(popup.Bar.Items, c => Assert.Single(c.ClickEvents.Point.Sinks<object>()));

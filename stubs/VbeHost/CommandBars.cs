@@ -104,7 +104,7 @@ namespace VbeHost
             foreach (var control in Items)
             {
                 yield return control;
-                var popup = control as Popup;
+                var popup = control as BarPopup;
                 if (popup != null)
                     foreach (var child in popup.Bar.All())
                         yield return child;
@@ -132,15 +132,15 @@ namespace VbeHost
             switch (type)
             {
                 case MsoControlType.msoControlButton:
-                    control = new Button();
+                    control = new BarButton();
                     break;
                 case MsoControlType.msoControlPopup:
-                    control = new Popup();
+                    control = new BarPopup();
                     break;
                 case MsoControlType.msoControlEdit:
                 case MsoControlType.msoControlDropdown:
                 case MsoControlType.msoControlComboBox:
-                    control = new ComboBox();
+                    control = new BarComboBox();
                     break;
                 default:
                     throw new ArgumentException("Invalid procedure call or argument");
@@ -204,14 +204,14 @@ namespace VbeHost
         }
     }
 
-    public class Button : ControlBase, CommandBarButton
+    public class BarButton : ControlBase, CommandBarButton
     {
         public int FaceId { get; set; }
     }
 
-    public class Popup : ControlBase, CommandBarPopup
+    public class BarPopup : ControlBase, CommandBarPopup
     {
-        public Popup()
+        public BarPopup()
         {
             Bar = new Bar(null, null);
         }
@@ -229,7 +229,7 @@ namespace VbeHost
         }
     }
 
-    public class ComboBox : ControlBase, CommandBarComboBox
+    public class BarComboBox : ControlBase, CommandBarComboBox
     {
         public readonly List<string> Items = new List<string>();
 

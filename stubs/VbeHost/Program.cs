@@ -64,11 +64,16 @@ namespace VbeHost
         /// </summary>
         public static void Send(string code)
         {
+            ActiveComServer().ReadCode2VBE(code);
+        }
+
+        public static IConnectUtilities ActiveComServer()
+        {
             var clsid = new Guid(ComServerClassId);
             int result = GetActiveObject(ref clsid, IntPtr.Zero, out object unknown);
             if (result != 0)
                 throw new COMException("No object is registered for " + ComServerClassId, result);
-            ((IConnectUtilities)unknown).ReadCode2VBE(code);
+            return (IConnectUtilities)unknown;
         }
 
         /// <summary>
