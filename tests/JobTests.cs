@@ -127,12 +127,10 @@ namespace VBAIndenter.Tests
             {
                 session.Select(2);
                 var server = Program.ActiveComServer();
-                Assert.True(server.IsActive());
                 Assert.Equal("1.0", server.GetVersion());
                 server.ReadCode2VBE(Packages.Xml("Statement", "x = 1"));
                 Assert.Equal(new[] { "Sub A()", "x = 1", "End Sub" }, session.Lines());
             }
-            Assert.Throws<System.Runtime.InteropServices.COMException>(() => Program.ActiveComServer());
         }
 
         [Fact]

@@ -18,9 +18,13 @@ namespace VBAIndenter.Tests
             Assert.Equal("VBAIndenter", popup.Caption);
             Assert.Equal(new[] { "Indent Procedure", "Indent Module", "Indent Project", "Arrange Blank Lines", "Check API Declaration", "Convert to PtrSafe", "Convert to PtrSafe (fix original)", "API Viewer" }, popup.Bar.Items.Select(c => c.Caption));
             Assert.All(popup.Bar.Items, c => Assert.Single(c.ClickEvents.Point.Sinks<object>()));
+            Assert.Single(((Projects)editor.VBProjects).Point.Sinks<object>());
+            Assert.True(Program.ActiveComServer().IsActive());
             Program.Unload(addIn);
             Assert.Empty(menuBar.Items);
             Assert.All(popup.Bar.Items, c => Assert.Empty(c.ClickEvents.Point.Sinks<object>()));
+            Assert.Empty(((Projects)editor.VBProjects).Point.Sinks<object>());
+            Assert.Throws<System.Runtime.InteropServices.COMException>(() => Program.ActiveComServer());
         }
     }
 }

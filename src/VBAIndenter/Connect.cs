@@ -48,14 +48,14 @@ namespace VBAIndenter
             }
 
             popup = (CommandBarPopup)CommandBarManager.Instance.AddControlToBar(VbeSession.Instance.ActiveMenuBar, PopupKey, MsoControlType.msoControlPopup, Type.Missing);
-            AddButton("IndentProcedure", 0, () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.CurrentProcedure));
-            AddButton("IndentModule", 0, () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.CurrentModule));
-            AddButton("IndentProject", 0, () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.Project));
-            AddButton("ArrangeBlankLines", 0, () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.BlankLines));
-            AddButton("CheckApiDeclaration", 0, () => IndenterTools.Dice.FN_VBE_ApiPattern(ApiDatabase.Instance));
-            AddButton("ConvertToPtrSafe", 0, () => IndenterTools.Dice.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, false));
-            AddButton("ConvertToPtrSafeFix", 0, () => IndenterTools.Dice.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, true));
-            AddButton("APIViewer", 0, ShowApiViewer);
+            AddButton("IndentProcedure", () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.CurrentProcedure));
+            AddButton("IndentModule", () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.CurrentModule));
+            AddButton("IndentProject", () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.Project));
+            AddButton("ArrangeBlankLines", () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.BlankLines));
+            AddButton("CheckApiDeclaration", () => IndenterTools.Dice.FN_VBE_ApiPattern(ApiDatabase.Instance));
+            AddButton("ConvertToPtrSafe", () => IndenterTools.Dice.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, false));
+            AddButton("ConvertToPtrSafeFix", () => IndenterTools.Dice.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, true));
+            AddButton("APIViewer", ShowApiViewer);
 
             ComponentEventMonitor.Instance.AttachEvents(VbeSession.Instance.Components);
             ProjectsWatcher.Instance.Attach(vbe);
@@ -98,9 +98,9 @@ namespace VBAIndenter
         /// Adds one button to the popup; its clicks come through a sink advised on the button's
         /// CommandBarEvents and run the job.
         /// </summary>
-        private void AddButton(string key, int faceId, Action job)
+        private void AddButton(string key, Action job)
         {
-            CommandBarButton button = CommandBarManager.Instance.AddButtonToPopup(popup, key, faceId);
+            CommandBarButton button = CommandBarManager.Instance.AddButtonToPopup(popup, key, 0);
             var sink = new CommandBarControlEventsSink();
             sink.CommandBarControlClick += (sender, e) => job();
             var container = (IConnectionPointContainer)vbe.Events.get_CommandBarEvents(button);

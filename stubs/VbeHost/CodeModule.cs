@@ -102,8 +102,7 @@ namespace VbeHost
 
         public int get_ProcCountLines(string ProcName, vbext_ProcKind ProcKind)
         {
-            int start = get_ProcStartLine(ProcName, ProcKind);
-            return Procedures().First(p => p.Is(ProcName, ProcKind)).End - start + 1;
+            return Procedures().First(p => p.Is(ProcName, ProcKind)).End - get_ProcStartLine(ProcName, ProcKind) + 1;
         }
 
         private class Procedure
