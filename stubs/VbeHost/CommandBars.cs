@@ -29,15 +29,7 @@ namespace VbeHost
         /// </summary>
         public CommandBar this[object Index]
         {
-            get
-            {
-                var bar = Index is string
-                    ? Items.FirstOrDefault(b => string.Equals(b.Name, (string)Index, StringComparison.OrdinalIgnoreCase))
-                    : Convert.ToInt32(Index) >= 1 && Convert.ToInt32(Index) <= Items.Count ? Items[Convert.ToInt32(Index) - 1] : null;
-                if (bar == null)
-                    throw new ArgumentException("Invalid procedure call or argument");
-                return bar;
-            }
+            get { return Lookup.ByIndexOrName(Items, Index, b => b.Name, "Invalid procedure call or argument"); }
         }
 
         public CommandBar Add(object Name, object Position, object MenuBar, object Temporary)

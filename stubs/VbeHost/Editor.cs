@@ -120,12 +120,7 @@ namespace VbeHost
 
         public VBComponent Item(object index)
         {
-            var found = index is string
-                ? Items.FirstOrDefault(c => string.Equals(c.Name, (string)index, StringComparison.OrdinalIgnoreCase))
-                : Convert.ToInt32(index) >= 1 && Convert.ToInt32(index) <= Items.Count ? Items[Convert.ToInt32(index) - 1] : null;
-            if (found == null)
-                throw new ArgumentException("Subscript out of range");
-            return found;
+            return Lookup.ByIndexOrName(Items, index, c => c.Name, "Subscript out of range");
         }
 
         /// <summary>
@@ -265,6 +260,23 @@ namespace VbeHost
         public CommandBarEvents get_CommandBarEvents(object CommandBarControl)
         {
             return ((ControlBase)CommandBarControl).ClickEvents;
+        }
+    }
+
+    public static class Lookup
+    {
+        /// <summary>
+        /// An item of an editor collection by its 1-based index or its name (in any case); the
+        /// editor's error otherwise.
+        /// </summary>
+        public static T ByIndexOrName<T>(List<T> items, object index, Func<T, string> name, string error) where T : class
+        {
+            var found = index is string
+                ? items.FirstOrDefault(item => string.Equals(name(item), (string)index, StringComparison.OrdinalIgnoreCase))
+                : Convert.ToInt32(index) >= 1 && Convert.ToInt32(index) <= items.Count ? items[Convert.ToInt32(index) - 1] : null;
+            if (found == null)
+                throw new ArgumentException(error);
+            return found;
         }
     }
 
