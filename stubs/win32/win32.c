@@ -139,11 +139,11 @@ int GetClassName(void *hwnd, char *buffer, int size)
 {
     int (*previous)(Display *, XErrorEvent *);
     Display *d = x_begin(&previous);
-    if (!d || size < 1)
-        return d ? (x_end(previous), 0) : 0;
+    if (!d)
+        return 0;
     XClassHint hint = { NULL, NULL };
     int length = 0;
-    if (hwnd && XGetClassHint(d, (Window)hwnd, &hint) && hint.res_class) {
+    if (hwnd && size > 0 && XGetClassHint(d, (Window)hwnd, &hint) && hint.res_class) {
         strncpy(buffer, hint.res_class, (size_t)size - 1);
         buffer[size - 1] = 0;
         length = (int)strlen(buffer);
