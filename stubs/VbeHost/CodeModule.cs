@@ -88,21 +88,26 @@ namespace VbeHost
         public int get_ProcStartLine(string ProcName, vbext_ProcKind ProcKind)
         {
             var procedures = Procedures();
-            int index = procedures.FindIndex(p => p.Is(ProcName, ProcKind));
-            if (index < 0)
-                throw new ArgumentException("Sub or Function not defined: " + ProcName);
+            int index = procedures.IndexOf(Find(procedures, ProcName, ProcKind));
             return index == 0 ? CountOfDeclarationLines + 1 : procedures[index - 1].End + 1;
         }
 
         public int get_ProcBodyLine(string ProcName, vbext_ProcKind ProcKind)
         {
-            get_ProcStartLine(ProcName, ProcKind);
-            return Procedures().First(p => p.Is(ProcName, ProcKind)).Body;
+            return Find(Procedures(), ProcName, ProcKind).Body;
         }
 
         public int get_ProcCountLines(string ProcName, vbext_ProcKind ProcKind)
         {
-            return Procedures().First(p => p.Is(ProcName, ProcKind)).End - get_ProcStartLine(ProcName, ProcKind) + 1;
+            return Find(Procedures(), ProcName, ProcKind).End - get_ProcStartLine(ProcName, ProcKind) + 1;
+        }
+
+        private static Procedure Find(List<Procedure> procedures, string name, vbext_ProcKind kind)
+        {
+            var procedure = procedures.FirstOrDefault(p => p.Is(name, kind));
+            if (procedure == null)
+                throw new ArgumentException("Sub or Function not defined: " + name);
+            return procedure;
         }
 
         private class Procedure
