@@ -62,7 +62,7 @@ namespace VBAIndenter.Tests
                 Application.DoEvents();
                 var package = new TypeModel.VBACodePackage { CodeType = TypeModel.CodeType.Statement, CodeContent = "x = 1" };
                 COPYDATAHelper.Instance.Send("", package);
-                Assert.Null(NativeWindows.Property(NativeWindows.FindWindow(null, ""), "WM_COPYDATA_DATA"));
+                Assert.Null(NativeWindows.Property(COPYDATAHelper.FindWindow(null, ""), "WM_COPYDATA_DATA"));
             }
         }
     }

@@ -142,7 +142,7 @@ namespace VBAIndenter.Tests
                 Application.DoEvents();
                 var package = new TypeModel.VBACodePackage { CodeName = "A", CodeType = TypeModel.CodeType.SubProcedure, CodeContent = "Sub A()\nEnd Sub" };
                 COPYDATAHelper.Instance.Send(form.Text, package);
-                IntPtr window = NativeWindows.FindWindow(null, form.Text);
+                IntPtr window = COPYDATAHelper.FindWindow(null, form.Text);
                 Assert.Equal(3, BitConverter.ToInt32(NativeWindows.Property(window, "WM_COPYDATA_DWDATA"), 0));
                 string xml = Encoding.UTF8.GetString(NativeWindows.Property(window, "WM_COPYDATA_DATA"));
                 Assert.Contains("<CodeContent>Sub A()\nEnd Sub</CodeContent>", xml);
@@ -169,7 +169,7 @@ namespace VBAIndenter.Tests
                 Assert.Equal(window.Form.Handle, host.GrandParentHandle(out string className));
                 Assert.Equal("VBFloatingPalette", className);
                 host.ResizeGrandParentWidth(321);
-                NativeWindows.GetWindowRect(window.Form.Handle, out NativeWindows.RECT rect);
+                VbaApi.NativeMethods.GetWindowRect(window.Form.Handle, out VbaApi.NativeMethods.RECT rect);
                 Assert.Equal(321, rect.right - rect.left);
             }
         }

@@ -1,27 +1,13 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Text;
 
 namespace VBAIndenter.Tests
 {
     /// <summary>
-    /// What a receiving program on the same display reads: windows found through the Windows API
-    /// stand-in, and the X properties stored on them.
+    /// What a receiving program on the same display reads: the X properties stored on a window.
     /// </summary>
     internal static class NativeWindows
     {
-        [StructLayout(LayoutKind.Sequential)]
-        public struct RECT
-        {
-            public int left, top, right, bottom;
-        }
-
-        [DllImport("libvbawin32.so")]
-        public static extern IntPtr FindWindow(string className, string title);
-
-        [DllImport("libvbawin32.so")]
-        public static extern bool GetWindowRect(IntPtr window, out RECT rect);
-
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
 
