@@ -180,13 +180,13 @@ namespace Microsoft.Vbe.Interop
         /// </summary>
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         [DispId(1)]
-        void Click([In] [MarshalAs(UnmanagedType.IDispatch)] object CommandBarControl, [In] ref bool handled, [In] ref bool CancelDefault);
+        void Click([In] [MarshalAs(UnmanagedType.IDispatch)] object CommandBarControl, [In] [Out] ref bool handled, [In] [Out] ref bool CancelDefault);
     }
 
     // <summary>
     // This member handles the events defined in the _dispCommandBarControlEvents.ClickEvent interface.
     // </summary>
-    public delegate void _dispCommandBarControlEvents_ClickEventHandler([In] [MarshalAs(UnmanagedType.IDispatch)] object CommandBarControl, [In] ref bool handled, [In] ref bool CancelDefault);
+    public delegate void _dispCommandBarControlEvents_ClickEventHandler([In] [MarshalAs(UnmanagedType.IDispatch)] object CommandBarControl, [In] [Out] ref bool handled, [In] [Out] ref bool CancelDefault);
 
     // <summary>
     // The VBComponentsEvents interface defines events for projects that support VBComponents.
