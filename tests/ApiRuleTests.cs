@@ -30,7 +30,7 @@ namespace VBAIndenter.Tests
         }
 
         [Fact]
-        public void LoadingAFileAgainReportsItsEntriesAsDuplicates()
+        public void LoadingAFileAgainReportsItsEntriesAsDuplicatesAndThePlainFileFillsPtrSafeEntries()
         {
             using (new Session())
             {
@@ -44,6 +44,19 @@ namespace VBAIndenter.Tests
                     database.InitializeApiInfos();
                     Assert.Contains("PtrSafe declare-user32-getparent 重复", database.AccumulatedText);
                     Assert.Contains("PtrSafe Type type-rect重复", database.AccumulatedText);
+                    // The plain file after the PtrSafe file fills the same entries, and a second
+                    // time it finds a Const and a Type that are the same as stored.
+                    database.AccumulatedText = "";
+                    database.LoadResource("Win32API.txt");
+                    database.InitializeApiInfos();
+                    Assert.Equal("", database.AccumulatedText);
+                    Assert.Equal("Const WM_COPYDATA = &H4A", database.ApiInfos["constants-wm_copydata"].VBContents);
+                    Assert.Equal(loaded["type-rect"].VBContents, database.ApiInfos["type-rect"].VBContents);
+                    database.InitializeApiInfos();
+                    Assert.Contains("constants-wm_copydata 重复", database.AccumulatedText);
+                    Assert.Contains("Type type-rect 重复", database.AccumulatedText);
+                    Assert.DoesNotContain("签名不同", database.AccumulatedText);
+                    Assert.Equal(loaded["type-rect"].VBContents, database.ApiInfos["type-rect"].VBContents);
                 }
                 finally
                 {

@@ -132,7 +132,7 @@ namespace VbaApi
             foreach (string rawLine in VBContentSource)
             {
                 // A note from one line is appended to AccumulatedText at the start of the next
-                // loop pass.
+                // loop pass, or after the loop for the last line.
                 if (pendingMessage != null)
                     AccumulatedText += pendingMessage;
                 pendingMessage = null;
@@ -300,9 +300,20 @@ namespace VbaApi
                             else        //key已经存储在dictionary了，那就比较签名是否相同
                             {
                                 info = apiInfos[key];
+                                // The stored text has no "Public " prefix, so the line is compared
+                                // without it too.
+                                string plainText = line.StartsWith("Public ") ? line.Substring(7) : line;
+                                // An entry that so far holds only PtrSafe text gets its plain text
+                                // here, as the PtrSafe branch above fills a missing x64 text.
+                                if (info.x86ok == false)
+                                {
+                                    info.x86ok = true;
+                                    info.VBContents = plainText;
+                                    info.DataOrigin = info.DataOrigin + "x86,";
+                                }
                                 // When the signature differs, the new line is appended, so
                                 // VBContents can hold several CRLF-separated declarations.
-                                if (info.VBContents.Trim() != line.Trim())
+                                else if (info.VBContents.Trim() != plainText.Trim())
                                 {
                                     info.VBContents += "\r\n" + line;
                                     pendingMessage = key + " 签名不同\r\n" + info.VBContents + "\r\n";
@@ -378,7 +389,7 @@ namespace VbaApi
                                 {
                                     info.HaveWin64Else = true;
                                     info.VBPtrSafeWin32Contents = typeBuilder.ToString();
-                                    info.DataOrigin = info.DataOrigin + "x64,";
+                                    info.DataOrigin = info.DataOrigin + "x64-32,";
                                 }
                                 else
                                     pendingMessage = "PtrSafe Type " + key + "重复\r\n";
@@ -407,7 +418,15 @@ namespace VbaApi
                         else        //如果已经存储了信息
                         {
                             info = apiInfos[key];
-                            if (info.VBContents.Trim() != line.Trim())
+                            // As for Declare lines: a Type so far known only from the PtrSafe file
+                            // gets its plain text; otherwise the whole block is compared.
+                            if (info.x86ok == false)
+                            {
+                                info.x86ok = true;
+                                info.VBContents = typeBuilder.ToString();
+                                info.DataOrigin = info.DataOrigin + "x86,";
+                            }
+                            else if (info.VBContents.Trim() != typeBuilder.ToString().Trim())
                             {
                                 // A differing block is appended after the stored one, separated by
                                 // CRLF.
@@ -436,6 +455,9 @@ namespace VbaApi
                 #endregion
 
             }
+            // The note of the last line has no next pass to append it.
+            if (pendingMessage != null)
+                AccumulatedText += pendingMessage;
             return apiInfos;
         }
 
