@@ -20,6 +20,8 @@ namespace VBAIndenter.Tests
             Assert.All(popup.Bar.Items, c => Assert.Single(c.ClickEvents.Point.Sinks<object>()));
             Assert.Single(((Projects)editor.VBProjects).Point.Sinks<object>());
             Assert.True(Program.ActiveComServer().IsActive());
+            Assert.Same(editor.Bars["Tools"], VbaApi.CommandBarManager.Instance.FindOrAddBar("Tools"));
+            Assert.Equal(4, editor.Bars.Items.Count);
             Program.Unload(addIn);
             Assert.Empty(menuBar.Items);
             Assert.All(popup.Bar.Items, c => Assert.Empty(c.ClickEvents.Point.Sinks<object>()));

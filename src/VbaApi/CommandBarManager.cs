@@ -157,8 +157,13 @@ namespace VbaApi
         public CommandBar FindOrAddBar(string name)
         {
             if (vbebars == null) return null;
-            // This always calls Add, even when a bar with this name already exists. The bar is
-            // temporary.
+            // A bar with this name is returned as it is. The indexer throws for an unknown name,
+            // and only then is a temporary bar added.
+            try
+            {
+                return vbebars[name];
+            }
+            catch { }
             CommandBar bar = ((_CommandBars)vbebars).Add(name, Type.Missing, Type.Missing, true);
             return bar;
         }
