@@ -53,8 +53,9 @@ namespace VbaApi
 
         /// <summary>
         /// Handlers are detached first. Unadvise then uses the cookie from Advise, so the source
-        /// stops calling the sink. Because _disposed is static, later calls do nothing after the
-        /// first.
+        /// stops calling the sink; only from Dispose, since the finalizer thread may not call into
+        /// the editor's connection point. Because _disposed is static, later calls do nothing after
+        /// the first.
         /// </summary>
         private void Dispose(bool disposing)
         {
@@ -68,14 +69,18 @@ namespace VbaApi
                     _sink.VBComponentRemoved -= OnComponentRemoved;
                 }
                 var finalize = _cp != null;
-                if (finalize)
+                if (finalize && disposing)
+                {
                     _cp.Unadvise(_cookie);
+                    OleInterop.ReleaseComObject(_cp);
+                }
             }
             _disposed = true;
         }
 
         /// <summary>
-        /// The finalizer runs the same unhooking, on the finalizer thread.
+        /// The finalizer runs the same unhooking, on the finalizer thread, but leaves the
+        /// connection point alone.
         /// </summary>
         ~ComponentEventMonitor()
         {

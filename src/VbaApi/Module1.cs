@@ -106,6 +106,13 @@ namespace VbaApi
                 return;
             }
 
+            if (activeMenuBar != null)
+            {
+                OleInterop.ReleaseComObject(activeMenuBar);
+            }
+
+            activeMenuBar = null;
+
             if (toolsBar != null)
             {
                 OleInterop.ReleaseComObject(toolsBar);
@@ -203,6 +210,13 @@ namespace VbaApi
             }
 
             selectedCodeModule = null;
+
+            if (windows != null)
+            {
+                OleInterop.ReleaseComObject(windows);
+            }
+
+            windows = null;
 
             if (addIns != null)
             {
@@ -764,8 +778,9 @@ namespace VbaApi
         }
 
         /// <summary>
-        /// Unhooks the handlers, then unadvises with the cookie from Connect. It does this at most
-        /// once per watcher.
+        /// Unhooks the handlers, then unadvises with the cookie from Connect and releases the
+        /// connection point; the finalizer thread leaves the connection point alone. It does this
+        /// at most once per watcher.
         /// </summary>
         private void Release(bool disposing)
         {
@@ -781,9 +796,10 @@ namespace VbaApi
                 sink.ProjectAdded -= new EventHandler<DispatcherEventArgs<Microsoft.Vbe.Interop.VBProject>>(OnProjectAdded);
             }
 
-            if (connectionPoint != null)
+            if (connectionPoint != null && disposing)
             {
                 connectionPoint.Unadvise(cookie);
+                OleInterop.ReleaseComObject(connectionPoint);
             }
 
             disposed = true;
@@ -804,6 +820,7 @@ namespace VbaApi
             System.Runtime.InteropServices.ComTypes.IConnectionPointContainer ex = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)application.VBProjects;
             Guid guid = typeof(Microsoft.Vbe.Interop._dispVBProjectsEvents).GUID;
             ex.FindConnectionPoint(ref guid, out connectionPoint);
+            OleInterop.ReleaseComObject(ex);
             connectionPoint.Advise(sink, out cookie);
             // Handlers are attached after Advise, so an event raised in between reaches a sink
             // with no handlers.
