@@ -41,16 +41,15 @@ namespace VbaApi
         }
 
         /// <summary>
-        /// Subclasses the control's own window. If it has no handle yet, it attaches when
-        /// HandleCreated fires.
+        /// Subclasses the control's own window. It attaches now if the handle exists, and again
+        /// whenever HandleCreated fires, so a recreated handle is followed.
         /// </summary>
         public SizeChangedWindow(UserControl control)
         {
             //Whether the handle has been created or not
             if (control.IsHandleCreated)
                 this.AssignHandle(control.Handle);
-            else            
-                control.HandleCreated += new EventHandler(OnControlHandleCreated);
+            control.HandleCreated += new EventHandler(OnControlHandleCreated);
             // Releasing on destroy stops this wrapper from holding a handle the control no longer
             // owns.
             control.HandleDestroyed += new EventHandler(OnControlHandleDestroyed);
