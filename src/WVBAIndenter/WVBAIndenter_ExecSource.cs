@@ -757,7 +757,7 @@ namespace WVBAIndenter
                     if (num2 > 4) {
                         // Ldarg_S takes a one-byte index, so this path covers at most 255
                         // arguments in total, receiver included.
-                        for (int k = 4; k < num2; k++) iLGenerator.Emit(OpCodes.Ldarg_S, k);
+                        for (int k = 4; k < num2; k++) iLGenerator.Emit(OpCodes.Ldarg_S, (byte)k);
                     }
 
                     // Call performs a non-virtual call on the exact method, while Callvirt
