@@ -114,6 +114,31 @@ namespace VBAIndenter.Tests
         }
 
         [Fact]
+        public void AStatementOfSeveralLinesBeforeTheDeclarationsStaysWholeAndAMissingTextIsReported()
+        {
+            using (var session = new Session("Const S As String = \"abc\" & _", "    \"def\"",
+                "Private Declare Function GetWindowLong Lib \"user32\" Alias \"GetWindowLongA\" (ByVal hwnd As Long, ByVal nIndex As Long) As Long",
+                "Declare PtrSafe Function GetWindowLongPtr Lib \"user32\" Alias \"GetWindowLongPtrA\" (ByVal hwnd As LongPtr, ByVal nIndex As Long) As LongPtr"))
+            {
+                session.Select(1, 1, 4, 10);
+                string dialog = Assert.Single(session.ClickAnswering("Convert to PtrSafe", "OK"));
+                Assert.Contains("数据库中没有找到API:getwindowlong的64位定义", dialog);
+                Assert.Contains("数据库中没有找到API:getwindowlongptr的定义", dialog);
+                Assert.Equal(new[]
+                {
+                    "Const S As String = \"abc\" & _",
+                    "    \"def\"",
+                    "#If Win64 Then",
+                    "    Declare PtrSafe Function GetWindowLongPtr Lib \"user32\" Alias \"GetWindowLongPtrA\" (ByVal hwnd As LongPtr, ByVal nIndex As Long) As LongPtr",
+                    "#Else",
+                    "    Private Declare Function GetWindowLong Lib \"user32\" Alias \"GetWindowLongA\" (ByVal hwnd As Long, ByVal nIndex As Long) As Long",
+                    "#End If",
+                    "",
+                }, session.Lines());
+            }
+        }
+
+        [Fact]
         public void AStatementWithAColonIsNotConverted()
         {
             string[] code = { "Dim a As Long: Declare Function GetParent Lib \"user32\" Alias \"GetParent\" (ByVal hwnd As Long) As Long" };

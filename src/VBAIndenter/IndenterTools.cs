@@ -43,9 +43,8 @@ namespace VBAIndenter
                 throw new NullReferenceException();
             }
             this.VBE = vbe;
-            // Dice is replaced with a new instance whose VBE field is not set. The vbe value is
-            // stored only on this instance.
-            IndenterTools.Dice = new IndenterTools();
+            // Dice is this instance, which holds the vbe value.
+            IndenterTools.Dice = this;
         }
 
         /// <summary>
@@ -282,7 +281,7 @@ namespace VBAIndenter
                     //任意非DECLARE函数申明语句，如 Public | Private Function SetMainRange(prm_undo As Boolean) As Boolean
                     if (IsDeclaredStatement(tmpStr) == false)
                     {
-                        if (!foundDeclare) offset++;
+                        if (!foundDeclare) offset += lstTobeDeleted.Count;
                         continue;
                     }
 
@@ -343,7 +342,10 @@ namespace VBAIndenter
                                     warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", shortFun);
                                 }
                             }
-                            lstAPI32.Add(prefix + apitxt.ApiInfos[name_k].VBContents);
+                            if (apitxt.ApiInfos[name_k].VBContents != null && apitxt.ApiInfos[name_k].VBContents.Length > 0)
+                                lstAPI32.Add(prefix + apitxt.ApiInfos[name_k].VBContents);
+                            else
+                                warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
                         }
                         else
                         {
@@ -367,8 +369,12 @@ namespace VBAIndenter
                                     warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
                                 }
                             }
-                            // This can add an empty or null stored 64-bit text without a warning.
-                            lstAPI64.Add(prefix + apitxt.ApiInfos[name_k].VBPtrSafeContents);
+                            // An entry without 64-bit text leaves the Win64 branch without it, and
+                            // the warning says so.
+                            if (apitxt.ApiInfos[name_k].VBPtrSafeContents != null && apitxt.ApiInfos[name_k].VBPtrSafeContents.Length > 0)
+                                lstAPI64.Add(prefix + apitxt.ApiInfos[name_k].VBPtrSafeContents);
+                            else
+                                warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", shortFun);
                         }
                         else
                         {
