@@ -63,7 +63,7 @@ namespace VBAIndenter
                     insideDirective = false;
                 if (current.StartsWith("#End") && !next.StartsWith("#If") && next.Length > 0)
                     module.InsertLines(line + 1, "");
-                if (!insideDirective && current.StartsWith("End") && (!next.StartsWith("#If") && (next.StartsWith("REM") || next.StartsWith("'"))))
+                if (!insideDirective && current.StartsWith("End") && (!next.StartsWith("#If") && (next.StartsWith("REM", StringComparison.OrdinalIgnoreCase) || next.StartsWith("'"))))
                 {
                     module.InsertLines(line + 1, " ");
                 }
@@ -72,7 +72,7 @@ namespace VBAIndenter
                 // removed.
                 if (current.Length == 0)
                 {
-                    if (!(previous.Length != 0 && !previous.StartsWith("#") && !previous.StartsWith("REM")) || previous.StartsWith("'"))
+                    if (!(previous.Length != 0 && !previous.StartsWith("#") && !previous.StartsWith("REM", StringComparison.OrdinalIgnoreCase)) || previous.StartsWith("'"))
                     {
                         ((_CodeModule)module).DeleteLines(line, 1);
                     }
@@ -90,7 +90,7 @@ namespace VBAIndenter
                     {
                         module.InsertLines(line + 1, " ");
                     }
-                    if (!current.StartsWith("#If") && !current.StartsWith("#Else") && !current.StartsWith("REM"))
+                    if (!current.StartsWith("#If") && !current.StartsWith("#Else") && !current.StartsWith("REM", StringComparison.OrdinalIgnoreCase))
                     {
                         bool isCode = !current.StartsWith("'");
 
@@ -169,6 +169,12 @@ namespace VBAIndenter
                                         if (codeline.Trim().ToLower().StartsWith("#end"))
                                         {
                                             procStartLine = headerLine + 1;
+                                            // An #End of a block opened above the header is
+                                            // not counted.
+                                            if (directiveDepth > 0)
+                                                directiveDepth -= 1;
+                                            if (directiveDepth == 0)
+                                                insideDirective = false;
                                         }
                                         if (codeline.Trim().ToLower().StartsWith("#if"))
                                         {
@@ -185,7 +191,9 @@ namespace VBAIndenter
                                         int bodyLine = firstDirectiveLine + 1;
                                         // Balances nested #If/#End If inside the procedure,
                                         // counting from just after the first directive in the
-                                        // header.
+                                        // header, whose depth is 1; the header lines after it are
+                                        // counted again here.
+                                        directiveDepth = 1;
                                         while (bodyLine <= functionEndLine - 1)
                                         {
                                             codeline = module[bodyLine, 1];
