@@ -67,7 +67,7 @@ namespace VBAIndenter.Helpers
             RegistryKey registryKey = GetRootKey(_domain);
             if (!KeyExists())
             {
-                registryKey.CreateSubKey(_subKey);
+                registryKey.CreateSubKey(_subKey)?.Close();
             }
             registryKey.Close();
         }
@@ -81,7 +81,7 @@ namespace VBAIndenter.Helpers
             RegistryKey registryKey = GetRootKey(_domain);
             if (!KeyExists(subKey))
             {
-                registryKey.CreateSubKey(subKey);
+                registryKey.CreateSubKey(subKey)?.Close();
             }
             registryKey.Close();
         }
@@ -99,7 +99,7 @@ namespace VBAIndenter.Helpers
             RegistryKey registryKey = GetRootKey(regDomain);
             if (!KeyExists(regDomain))
             {
-                registryKey.CreateSubKey(_subKey);
+                registryKey.CreateSubKey(_subKey)?.Close();
             }
             registryKey.Close();
         }
@@ -113,7 +113,7 @@ namespace VBAIndenter.Helpers
             RegistryKey registryKey = GetRootKey(regDomain);
             if (!KeyExists(subKey, regDomain))
             {
-                registryKey.CreateSubKey(subKey);
+                registryKey.CreateSubKey(subKey)?.Close();
             }
             registryKey.Close();
         }
@@ -128,8 +128,10 @@ namespace VBAIndenter.Helpers
             {
                 return false;
             }
-            RegistryKey obj = OpenKey(_subKey, _domain);
-            return obj != null;
+            using (RegistryKey obj = OpenKey(_subKey, _domain))
+            {
+                return obj != null;
+            }
         }
 
         public virtual bool KeyExists(string subKey)
@@ -138,8 +140,10 @@ namespace VBAIndenter.Helpers
             {
                 return false;
             }
-            RegistryKey obj = OpenKey(subKey);
-            return obj != null;
+            using (RegistryKey obj = OpenKey(subKey))
+            {
+                return obj != null;
+            }
         }
 
         public virtual bool KeyExists(RegDomain regDomain)
@@ -148,8 +152,10 @@ namespace VBAIndenter.Helpers
             {
                 return false;
             }
-            RegistryKey obj = OpenKey(_subKey, regDomain);
-            return obj != null;
+            using (RegistryKey obj = OpenKey(_subKey, regDomain))
+            {
+                return obj != null;
+            }
         }
 
         public virtual bool KeyExists(string subKey, RegDomain regDomain)
@@ -158,8 +164,10 @@ namespace VBAIndenter.Helpers
             {
                 return false;
             }
-            RegistryKey obj = OpenKey(subKey, regDomain);
-            return obj != null;
+            using (RegistryKey obj = OpenKey(subKey, regDomain))
+            {
+                return obj != null;
+            }
         }
 
         /// <summary>
