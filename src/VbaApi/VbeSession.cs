@@ -416,7 +416,7 @@ namespace VbaApi
         {
             get
             {
-                return activeProject != null ? activeProject : null;
+                return activeProject;
             }
         }
 
@@ -489,7 +489,7 @@ namespace VbaApi
         {
             get
             {
-                return activeCodePane != null ? activeCodePane : null;
+                return activeCodePane;
             }
         }
 
@@ -523,18 +523,7 @@ namespace VbaApi
         {
             get
             {
-                string result;
-
-                if (application != null)
-                {
-                    result = application.Version;
-                }
-                else
-                {
-                    result = null;
-                }
-
-                return result;
+                return application != null ? application.Version : null;
             }
         }
 
@@ -546,23 +535,18 @@ namespace VbaApi
         {
             get
             {
-                Microsoft.Vbe.Interop.Window result;
-
                 if (mainWindow != null)
                 {
-                    result = mainWindow;
-                }
-                else if (application != null)
-                {
-                    mainWindow = application.MainWindow;
-                    result = mainWindow;
-                }
-                else
-                {
-                    result = null;
+                    return mainWindow;
                 }
 
-                return result;
+                if (application == null)
+                {
+                    return null;
+                }
+
+                mainWindow = application.MainWindow;
+                return mainWindow;
             }
         }
 
@@ -570,23 +554,18 @@ namespace VbaApi
         {
             get
             {
-                Microsoft.Vbe.Interop.Windows result;
-
                 if (windows != null)
                 {
-                    result = windows;
-                }
-                else if (application != null)
-                {
-                    windows = application.Windows;
-                    result = windows;
-                }
-                else
-                {
-                    result = null;
+                    return windows;
                 }
 
-                return result;
+                if (application == null)
+                {
+                    return null;
+                }
+
+                windows = application.Windows;
+                return windows;
             }
         }
 
@@ -594,23 +573,18 @@ namespace VbaApi
         {
             get
             {
-                Microsoft.Vbe.Interop.Addins result;
-
                 if (addIns != null)
                 {
-                    result = addIns;
-                }
-                else if (application != null)
-                {
-                    addIns = application.Addins;
-                    result = addIns;
-                }
-                else
-                {
-                    result = null;
+                    return addIns;
                 }
 
-                return result;
+                if (application == null)
+                {
+                    return null;
+                }
+
+                addIns = application.Addins;
+                return addIns;
             }
         }
 
@@ -655,62 +629,59 @@ namespace VbaApi
         public HostInfo GetHostInfo()
         {
             var fileName = Process.GetCurrentProcess().MainModule.FileName;
-            var text = Path.GetFileNameWithoutExtension(fileName);
-            var text2 = text.ToLower();
-            var text3 = text;
+            var name = Path.GetFileNameWithoutExtension(fileName);
 
-            switch (text2)
+            switch (name.ToLower())
             {
                 case "excel":
-                    text3 = "Excel";
+                    name = "Excel";
                     break;
                 case "winword":
-                    text3 = "Word";
+                    name = "Word";
                     break;
                 case "powerpnt":
-                    text3 = "PowerPoint";
+                    name = "PowerPoint";
                     break;
                 case "msaccess":
-                    text3 = "Access";
+                    name = "Access";
                     break;
                 case "outlook":
-                    text3 = "Outlook";
+                    name = "Outlook";
                     break;
                 case "acad":
-                    text3 = "AutoCAD";
+                    name = "AutoCAD";
                     break;
                 case "et":
-                    text3 = "WPS";
+                    name = "WPS";
                     break;
                 case "coreldrw":
-                    text3 = "CorelDRAW";
+                    name = "CorelDRAW";
                     break;
                 case "vb6":
-                    text3 = "VB6.0";
+                    name = "VB6.0";
                     break;
             }
 
             // True only when GetBinaryType reports SCS_64BIT_BINARY. A file that does not exist
             // leaves it false.
-            var flag = false;
+            var is64Bit = false;
             if (File.Exists(fileName))
             {
                 NativeMethods.BinaryType binaryType;
                 NativeMethods.GetBinaryType(fileName, out binaryType);
                 if (binaryType == NativeMethods.BinaryType.SCS_64BIT_BINARY)
                 {
-                    flag = true;
+                    is64Bit = true;
                 }
             }
 
             // FileVersion is null when the executable has no version resource.
             var versionInfo = FileVersionInfo.GetVersionInfo(fileName);
-            var text4 = versionInfo.FileVersion;
             return new HostInfo
             {
-                Name = text3,
-                Is64Bit = flag,
-                FileVersion = text4
+                Name = name,
+                Is64Bit = is64Bit,
+                FileVersion = versionInfo.FileVersion
             };
         }
     }
@@ -817,10 +788,10 @@ namespace VbaApi
         private void Connect()
         {
             sink = new VBProjectsEventsSink();
-            System.Runtime.InteropServices.ComTypes.IConnectionPointContainer ex = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)application.VBProjects;
+            System.Runtime.InteropServices.ComTypes.IConnectionPointContainer container = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)application.VBProjects;
             Guid guid = typeof(Microsoft.Vbe.Interop._dispVBProjectsEvents).GUID;
-            ex.FindConnectionPoint(ref guid, out connectionPoint);
-            OleInterop.ReleaseComObject(ex);
+            container.FindConnectionPoint(ref guid, out connectionPoint);
+            OleInterop.ReleaseComObject(container);
             connectionPoint.Advise(sink, out cookie);
             // Handlers are attached after Advise, so an event raised in between reaches a sink
             // with no handlers.
