@@ -34,7 +34,7 @@ namespace VBAIndenter
             vbe = (VBE)Application;
             addIn = AddInInst as AddIn;
             VbeSession.Instance.SetApplication(vbe);
-            IndenterTools.Dice.Initializer(vbe);
+            IndenterTools.Instance.Initializer(vbe);
             CommandBarManager.Initialize(vbe.CommandBars);
 
             // The plain file first, then the PtrSafe file, which merges into the same entries.
@@ -52,9 +52,9 @@ namespace VBAIndenter
             AddButton("IndentModule", () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.CurrentModule));
             AddButton("IndentProject", () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.Project));
             AddButton("ArrangeBlankLines", () => CodeIndenter.Instance.Indent(CodeIndenter.IndentType.BlankLines));
-            AddButton("CheckApiDeclaration", () => IndenterTools.Dice.FN_VBE_ApiPattern(ApiDatabase.Instance));
-            AddButton("ConvertToPtrSafe", () => IndenterTools.Dice.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, false));
-            AddButton("ConvertToPtrSafeFix", () => IndenterTools.Dice.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, true));
+            AddButton("CheckApiDeclaration", () => IndenterTools.Instance.FN_VBE_ApiPattern(ApiDatabase.Instance));
+            AddButton("ConvertToPtrSafe", () => IndenterTools.Instance.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, false));
+            AddButton("ConvertToPtrSafeFix", () => IndenterTools.Instance.FN_VBE_ApiPtrsafePattern(ApiDatabase.Instance, true));
             AddButton("APIViewer", ShowApiViewer);
 
             ComponentEventMonitor.Instance.AttachEvents(VbeSession.Instance.Components);

@@ -8,22 +8,22 @@ namespace VBAIndenter
 {
     class IndenterTools
     {
-        private static IndenterTools dice;
-        internal static IndenterTools Dice
+        private static IndenterTools instance;
+        internal static IndenterTools Instance
         {
-            get { return IndenterTools.dice; }
-            private set { IndenterTools.dice = value; }
+            get { return IndenterTools.instance; }
+            private set { IndenterTools.instance = value; }
         }
 
-        private VBE VBE;
+        private VBE vbe;
 
         /// <summary>
-        /// Dice is the single shared instance, created when the class is first used.
+        /// Instance is the single shared instance, created when the class is first used.
         /// </summary>
         static IndenterTools()
         {
-            IndenterTools.dice = null;
-            IndenterTools.Dice = new IndenterTools();
+            IndenterTools.instance = null;
+            IndenterTools.Instance = new IndenterTools();
         }
         private IndenterTools()
         {
@@ -34,42 +34,39 @@ namespace VBAIndenter
         /// <param name="vbe"></param>
         public void Initializer(VBE vbe)
         {
-            if (vbe != null)
+            // A null editor object is rejected before anything is stored.
+            if (vbe == null)
             {
-            }
-            else
-            {
-                // A null editor object is rejected before anything is stored.
                 throw new NullReferenceException();
             }
-            this.VBE = vbe;
-            // Dice is this instance, which holds the vbe value.
-            IndenterTools.Dice = this;
+            this.vbe = vbe;
+            // Instance is this instance, which holds the vbe value.
+            IndenterTools.Instance = this;
         }
 
         /// <summary>
         /// Checks the selected API declaration against the database and offers to insert the database's statement.
         /// </summary>
-        /// <param name="apitxt"></param>
-        public void FN_VBE_ApiPattern(VbaApi.ApiDatabase apitxt)
+        /// <param name="database"></param>
+        public void FN_VBE_ApiPattern(VbaApi.ApiDatabase database)
         {
-            var vbProject = VbaApi.VbeSession.Instance;
-            CodePane codePane = vbProject.FetchActiveCodePane();
+            var session = VbaApi.VbeSession.Instance;
+            CodePane codePane = session.FetchActiveCodePane();
             if (codePane == null) return;
 
             CodeModule mainCodeModule;
             try
             {
                 // The code module is the container of the code.
-                mainCodeModule = vbProject.SelectedCodeModule;
+                mainCodeModule = session.SelectedCodeModule;
                 if (mainCodeModule == null) return;
 
-                int yy=0, xx=0, y = 0, x = 0;
-                codePane.GetSelection(out yy, out xx, out y, out x);
+                int startLine=0, startColumn=0, endLine = 0, endColumn = 0;
+                codePane.GetSelection(out startLine, out startColumn, out endLine, out endColumn);
                 // A selection ending at column 1 of the next line is treated as a single line.
-                if (y > yy && x == 1) y--;
+                if (endLine > startLine && endColumn == 1) endLine--;
 
-                if (y > yy)
+                if (endLine > startLine)
                 {
                     MessageBox.Show("不能选择多行代码!", "友情提示：", MessageBoxButtons.OK);
                     return;
@@ -80,82 +77,81 @@ namespace VBAIndenter
                 StringBuilder warning = new StringBuilder();//报warning
 
                 string comment = string.Empty;
-                string tmpStr = string.Empty;
+                string code = string.Empty;
 
                 //find the fist line of  this api,may be multiple lines sytax.
-                for (int idx = yy - 1; idx > 1; idx--)
+                for (int idx = startLine - 1; idx > 1; idx--)
                 {
-                    tmpStr = mainCodeModule[idx, 1];
-                    if (string.IsNullOrEmpty(tmpStr))
+                    code = mainCodeModule[idx, 1];
+                    if (string.IsNullOrEmpty(code))
                     { break; }
 
-                    tmpStr = GetComment(tmpStr, out comment);
+                    code = StripComment(code, out comment);
 
-                    if (IsMoreLines(tmpStr))
-                        yy--;
+                    if (IsMoreLines(code))
+                        startLine--;
                     else 
                         break;
                 }
 
                 int firstLine;
                 //the first line of the API must be a declare statement
-                for (firstLine = yy; firstLine <= yy; firstLine++)
+                for (firstLine = startLine; firstLine <= startLine; firstLine++)
                 {
-                    tmpStr = mainCodeModule[firstLine, 1];
+                    code = mainCodeModule[firstLine, 1];
 
                     // A Declare statement shorter than 30 characters is rejected outright.
-                    if (string.IsNullOrEmpty(tmpStr) || tmpStr.Length < 30) return;
+                    if (string.IsNullOrEmpty(code) || code.Length < 30) return;
                     else 
                     {
-                        if (IsDeclaredStatement(tmpStr)!=true) return;
+                        if (IsDeclaredStatement(code)!=true) return;
                         break;
                     }
                 }
-                string  linesOfAPI= tmpStr;//the content of orginal api!
-                tmpStr = GetComment(tmpStr, out comment);
+                code = StripComment(code, out comment);
 
-                while (IsMoreLines(tmpStr))
+                while (IsMoreLines(code))
                 {
                     firstLine++;
-                    var second_segment = mainCodeModule[firstLine, 1];
+                    var nextLine = mainCodeModule[firstLine, 1];
                     // The trailing "_" is cut off and the next physical line, with its comment
                     // removed, is appended. A chain of continuations becomes one logical
                     // statement.
-                    tmpStr = tmpStr.Substring(0, tmpStr.Length - 1) + GetComment(second_segment, out comment);
+                    code = code.Substring(0, code.Length - 1) + StripComment(nextLine, out comment);
                 }
                 //remove the "_" and the last space.string result started with "Declare " and ended with  ")"
-                if (tmpStr.EndsWith(" _")) tmpStr = tmpStr.Substring(0, tmpStr.Length - 2);//remove " _"
+                if (code.EndsWith(" _")) code = code.Substring(0, code.Length - 2);//remove " _"
                 //need fixed?if already x64 or not declared
-                if (tmpStr.ToLower().Contains("ptrsafe"))
+                if (code.ToLower().Contains("ptrsafe"))
                     isPtrSafe = true;
                 else isPtrSafe = false;
 
                 //get the prefix,public or private
                 var prefix = string.Empty;
-                if (tmpStr.ToLower().StartsWith("public ") || tmpStr.ToLower().StartsWith("private "))
-                { prefix = tmpStr.Split(' ')[0] + " "; }
+                if (code.ToLower().StartsWith("public ") || code.ToLower().StartsWith("private "))
+                { prefix = code.Split(' ')[0] + " "; }
 
 
                 //get function/subroutin name
-                var nameF = GetApiName(tmpStr);
+                var apiName = GetApiName(code);
                 //get x64 function name if available
-                if (nameF.EndsWith("64")) nameF = nameF.Substring(0, nameF.Length - 2);
+                if (apiName.EndsWith("64")) apiName = apiName.Substring(0, apiName.Length - 2);
 
                 //get dll libname
-                string libName = GetLibName(tmpStr);
+                string libName = GetLibName(code);
                 //获取 KEY
-                var yuan_key = "Declare-" + libName + "-" + nameF;
+                var key = "Declare-" + libName + "-" + apiName;
 
                 //原VBAIndenter的模式为：Declare-Kernel32-MessageBeepA
 
-                yuan_key = yuan_key.ToLower();
+                key = key.ToLower();
 
                 bool found = false;
 
                 string newVBEStatement = string.Empty;
-                if (apitxt.ApiInfos.ContainsKey(yuan_key))
+                if (database.ApiInfos.ContainsKey(key))
                 {
-                    var newContent = apitxt.ApiInfos[yuan_key];
+                    var newContent = database.ApiInfos[key];
                     if (isPtrSafe)
                         newVBEStatement = prefix + newContent.VBPtrSafeContents;
                     else
@@ -163,7 +159,7 @@ namespace VBAIndenter
 
                     // Both sides drop a trailing ".dll" before the closing quote, so
                     // "kernel32.dll" and "kernel32" compare as equal. The comparison ignores case.
-                    if (tmpStr.ToLower().Replace(".dll\"", "\"")==  newVBEStatement.ToLower().Replace(".dll\"", "\"") ) 
+                    if (code.ToLower().Replace(".dll\"", "\"")==  newVBEStatement.ToLower().Replace(".dll\"", "\"") ) 
                         found = true;
                     else
                         found = false;
@@ -181,7 +177,7 @@ namespace VBAIndenter
                         { 
                             // The stored statement is inserted as a commented-out line above the
                             // declaration, and the original is left in place.
-                            mainCodeModule.InsertLines(yy, "'" + newVBEStatement);
+                            mainCodeModule.InsertLines(startLine, "'" + newVBEStatement);
                         }
                     }
                 }
@@ -198,90 +194,90 @@ namespace VBAIndenter
         /// <summary>
         /// Wraps the selected API declarations in a "#If Win64" block with 64-bit and 32-bit statements.
         /// </summary>
-        /// <param name="apitxt"></param>
+        /// <param name="database"></param>
         /// <param name="isFixOriginalCode"></param>
-        public void FN_VBE_ApiPtrsafePattern(VbaApi.ApiDatabase apitxt, bool isFixOriginalCode)
+        public void FN_VBE_ApiPtrsafePattern(VbaApi.ApiDatabase database, bool isFixOriginalCode)
         {
-            var vbProject = VbaApi.VbeSession.Instance;
-            var codePane = vbProject.FetchActiveCodePane();
+            var session = VbaApi.VbeSession.Instance;
+            var codePane = session.FetchActiveCodePane();
             if (codePane == null) return;
 
             CodeModule mainCodeModule;
 
             try
             {
-                mainCodeModule = vbProject.SelectedCodeModule;
+                mainCodeModule = session.SelectedCodeModule;
                 if (mainCodeModule == null) return;
 
                 //Get the selection in the Visual Basic Editor.
-                int y, x, endLine, endCol;
-                codePane.GetSelection(out y, out x, out endLine, out endCol);
+                int startLine, startColumn, endLine, endColumn;
+                codePane.GetSelection(out startLine, out startColumn, out endLine, out endColumn);
                 // A selection ending at column 1 of a later line does not include that line, so it
                 // is dropped from the range.
-                if (endLine > y && endCol == 1) endLine--;
+                if (endLine > startLine && endColumn == 1) endLine--;
 
                 List<string> lstAPI64 = new List<string>();
 
                 List<string> lstAPI32 = new List<string>();
 
-                List<int> forReaload = new List<int>();
+                List<int> linesToDelete = new List<int>();
                 //lines of the current statement, to be deleted after inserting
-                List<int> lstTobeDeleted = new List<int>();//索引从1开始
+                List<int> statementLines = new List<int>();//索引从1开始
 
                 bool isPtrSafe = false;
                 StringBuilder warning = new StringBuilder();//保存所有为找到Platform Statement的API名称
 
                 string comment = string.Empty;
-                string tmpStr = string.Empty;
+                string code = string.Empty;
 
                 bool foundDeclare = false;//已找到声明语句
                 int offset = 0;//第一条声明语句之前的语句数
 
                 //找到当前特别声明语句的第一行，语句可能跨越多行
-                for (int idx = y - 1; idx > 1; --idx)
+                for (int idx = startLine - 1; idx > 1; --idx)
                 {
-                    tmpStr = mainCodeModule[idx,1];
-                    if (string.IsNullOrEmpty(tmpStr))
+                    code = mainCodeModule[idx,1];
+                    if (string.IsNullOrEmpty(code))
                     {break;}
 
-                    tmpStr = GetComment(tmpStr, out comment);
+                    code = StripComment(code, out comment);
 
-                    if (IsMoreLines(tmpStr))
-                        y--;
+                    if (IsMoreLines(code))
+                        startLine--;
                     else 
                         break; 
                 }
 
                 int firstLine;
-                for (firstLine = y; firstLine <= endLine; firstLine++)
+                for (firstLine = startLine; firstLine <= endLine; firstLine++)
                 {
-                    tmpStr = mainCodeModule[firstLine,1];
+                    code = mainCodeModule[firstLine,1];
 
                     //每行不能少于7个字符
-                    if (string.IsNullOrEmpty(tmpStr) || tmpStr.Length < 7)
+                    if (string.IsNullOrEmpty(code) || code.Length < 7)
                     {
                         if (!foundDeclare) offset++;
                         continue;
                     }
-                    string resTemp = tmpStr;
-                    tmpStr = GetComment(tmpStr, out comment);
+                    string originalText = code;
+                    code = StripComment(code, out comment);
                     // Only the lines of the current statement are recorded here, and they are
-                    // copied to forReaload once the statement proves to be a Declare.
-                    lstTobeDeleted.Clear();
-                    lstTobeDeleted.Add(firstLine);
-                    while (IsMoreLines(tmpStr))//语句含跨行
+                    // copied to linesToDelete once the statement proves to be a Declare.
+                    statementLines.Clear();
+                    statementLines.Add(firstLine);
+                    while (IsMoreLines(code))//语句含跨行
                     {
                         firstLine++;
-                        string fixTemp = mainCodeModule[firstLine,1];
-                        resTemp = resTemp + "\r\n" + fixTemp;
-                        tmpStr = tmpStr.Substring(0, tmpStr.Length - 1) + GetComment(fixTemp, out comment);
-                        lstTobeDeleted.Add(firstLine);
+                        string nextLine = mainCodeModule[firstLine,1];
+                        originalText = originalText + "\r\n" + nextLine;
+                        code = code.Substring(0, code.Length - 1) + StripComment(nextLine, out comment);
+                        statementLines.Add(firstLine);
                     }
 
                     //任意非DECLARE函数申明语句，如 Public | Private Function SetMainRange(prm_undo As Boolean) As Boolean
-                    if (IsDeclaredStatement(tmpStr) == false)
+                    if (IsDeclaredStatement(code) == false)
                     {
-                        if (!foundDeclare) offset += lstTobeDeleted.Count;
+                        if (!foundDeclare) offset += statementLines.Count;
                         continue;
                     }
 
@@ -291,37 +287,37 @@ namespace VBAIndenter
 
                     //如果在一条语句中存在":"(如Public aa As String:Declare Function aa Lib "user32" (bb As Any) as Long)，提示错误
                     //保证每行语句不被":"分隔成为子语句
-                    if (tmpStr.Contains(":") && !(tmpStr.EndsWith(":")))
+                    if (code.Contains(":") && !(code.EndsWith(":")))
                     {
                         MessageBox.Show("语句中存在冒号，请移除之后再试!", "友情提示：", MessageBoxButtons.OK);
                         return;
                     }
 
-                    foreach (int i in lstTobeDeleted)
-                        forReaload.Add(i);
+                    foreach (int i in statementLines)
+                        linesToDelete.Add(i);
 
                     //判断原语句是x32的还是x64的语句
-                    if (tmpStr.ToLower().Contains("ptrsafe")) { isPtrSafe = true; }
+                    if (code.ToLower().Contains("ptrsafe")) { isPtrSafe = true; }
                     else { isPtrSafe = false; }
 
                     //找出突出的部分：funcion的名字，去除掉x64
-                    string shortFun = GetApiName(tmpStr);
-                    if (shortFun.EndsWith("64")) shortFun = shortFun.Substring(0, shortFun.Length - 2);
+                    string apiName = GetApiName(code);
+                    if (apiName.EndsWith("64")) apiName = apiName.Substring(0, apiName.Length - 2);
 
                     //获得函数所在的lib名字
-                    string libName = GetLibName(tmpStr);
+                    string libName = GetLibName(code);
 
                     //获取 KEY
-                    string name_k = "Declare-" + libName + "-" + shortFun;
+                    string key = "Declare-" + libName + "-" + apiName;
 
                     //原VBAIndenter的模式为：Declare-Kernel32-MessageBeepA
 
-                    name_k = name_k.ToLower();
+                    key = key.ToLower();
 
                     string prefix = string.Empty;
                     //public/private/...
-                    if (tmpStr.ToLower().StartsWith("public ") || tmpStr.ToLower().StartsWith("private "))
-                        prefix = tmpStr.Split(' ')[0] + " ";
+                    if (code.ToLower().StartsWith("public ") || code.ToLower().StartsWith("private "))
+                        prefix = code.Split(' ')[0] + " ";
 
                     // When isFixOriginalCode is false, the original text goes into its own branch
                     // and the stored text fills the other branch. When it is true, both branches
@@ -329,57 +325,57 @@ namespace VBAIndenter
                     if (isPtrSafe)
                     {
                         if (isFixOriginalCode == false) 
-                            lstAPI64.Add(resTemp);
-                        if (apitxt.ApiInfos.ContainsKey(name_k))
+                            lstAPI64.Add(originalText);
+                        if (database.ApiInfos.ContainsKey(key))
                         {
                             if (isFixOriginalCode)
                             {
-                                if (apitxt.ApiInfos[name_k].VBPtrSafeContents != null && apitxt.ApiInfos[name_k].VBPtrSafeContents.Length > 0)
-                                    lstAPI64.Add(prefix + apitxt.ApiInfos[name_k].VBPtrSafeContents);
+                                if (database.ApiInfos[key].VBPtrSafeContents != null && database.ApiInfos[key].VBPtrSafeContents.Length > 0)
+                                    lstAPI64.Add(prefix + database.ApiInfos[key].VBPtrSafeContents);
                                 else
                                 {
-                                    lstAPI64.Add(resTemp);
-                                    warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", shortFun);
+                                    lstAPI64.Add(originalText);
+                                    warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", apiName);
                                 }
                             }
-                            if (apitxt.ApiInfos[name_k].VBContents != null && apitxt.ApiInfos[name_k].VBContents.Length > 0)
-                                lstAPI32.Add(prefix + apitxt.ApiInfos[name_k].VBContents);
+                            if (database.ApiInfos[key].VBContents != null && database.ApiInfos[key].VBContents.Length > 0)
+                                lstAPI32.Add(prefix + database.ApiInfos[key].VBContents);
                             else
-                                warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
+                                warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", apiName);
                         }
                         else
                         {
-                            if (isFixOriginalCode) lstAPI64.Add(resTemp);
-                            warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
+                            if (isFixOriginalCode) lstAPI64.Add(originalText);
+                            warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", apiName);
                         }
                     }
                     else
                     {
                         if (isFixOriginalCode == false)
-                            lstAPI32.Add(resTemp);
-                        if (apitxt.ApiInfos.ContainsKey(name_k))
+                            lstAPI32.Add(originalText);
+                        if (database.ApiInfos.ContainsKey(key))
                         {
                             if (isFixOriginalCode)
                             {
-                                if (apitxt.ApiInfos[name_k].VBContents != null && apitxt.ApiInfos[name_k].VBContents.Length > 0)
-                                    lstAPI32.Add(prefix + apitxt.ApiInfos[name_k].VBContents);
+                                if (database.ApiInfos[key].VBContents != null && database.ApiInfos[key].VBContents.Length > 0)
+                                    lstAPI32.Add(prefix + database.ApiInfos[key].VBContents);
                                 else
                                 {
-                                    lstAPI32.Add(resTemp);
-                                    warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
+                                    lstAPI32.Add(originalText);
+                                    warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", apiName);
                                 }
                             }
                             // An entry without 64-bit text leaves the Win64 branch without it, and
                             // the warning says so.
-                            if (apitxt.ApiInfos[name_k].VBPtrSafeContents != null && apitxt.ApiInfos[name_k].VBPtrSafeContents.Length > 0)
-                                lstAPI64.Add(prefix + apitxt.ApiInfos[name_k].VBPtrSafeContents);
+                            if (database.ApiInfos[key].VBPtrSafeContents != null && database.ApiInfos[key].VBPtrSafeContents.Length > 0)
+                                lstAPI64.Add(prefix + database.ApiInfos[key].VBPtrSafeContents);
                             else
-                                warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", shortFun);
+                                warning.AppendFormat("数据库中没有找到API:{0}的64位定义！\r\n", apiName);
                         }
                         else
                         {
-                            if (isFixOriginalCode) lstAPI32.Add(resTemp);
-                            warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", shortFun);
+                            if (isFixOriginalCode) lstAPI32.Add(originalText);
+                            warning.AppendFormat("数据库中没有找到API:{0}的定义！\r\n", apiName);
                         }
                     }
 
@@ -391,7 +387,7 @@ namespace VBAIndenter
                 {
                     // The block goes above the first Declare found, not above the selection start;
                     // offset counts the short or non-Declare lines skipped before it.
-                    var insertPos = y + offset;
+                    var insertPos = startLine + offset;
                     mainCodeModule.InsertLines(insertPos, "#If Win64 Then");
 
                     insertPos++;
@@ -399,11 +395,9 @@ namespace VBAIndenter
                     {
                         // Multi-line originals were joined with "\r\n", so they are split again
                         // and each line is indented by four spaces.
-                        string[] aaa = s.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                        foreach (string bb in aaa)
+                        foreach (string line in s.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            string tmpS = "    " + bb;
-                            mainCodeModule.InsertLines(insertPos, tmpS);
+                            mainCodeModule.InsertLines(insertPos, "    " + line);
                             ++insertPos;
                         }
                     }
@@ -413,11 +407,9 @@ namespace VBAIndenter
 
                     foreach (var s in lstAPI32)
                     {
-                        string[] aaa = s.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                        foreach (string bb in aaa)
+                        foreach (string line in s.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            string tmpS = "    " + bb;
-                            mainCodeModule.InsertLines(insertPos, tmpS);
+                            mainCodeModule.InsertLines(insertPos, "    " + line);
                             ++insertPos;
                         }
                     }
@@ -431,11 +423,11 @@ namespace VBAIndenter
                     ++insertPos;
 
                     // The caret moves to the start of the new block.
-                    VbaApi.VbeSession.Instance.FetchActiveCodePane().SetSelection(y + offset, 1, y + offset, 1);
+                    VbaApi.VbeSession.Instance.FetchActiveCodePane().SetSelection(startLine + offset, 1, startLine + offset, 1);
 
-                    int[] arr = forReaload.ToArray();
-                    foreach (int dele in arr.Reverse())
-                        mainCodeModule.DeleteLines(insertPos + dele - y - offset, 1);
+                    int[] arr = linesToDelete.ToArray();
+                    foreach (int line in arr.Reverse())
+                        mainCodeModule.DeleteLines(insertPos + line - startLine - offset, 1);
                 }
                 //报告差异
                 if (warning.Length > 0)
@@ -461,7 +453,7 @@ namespace VBAIndenter
         /// </summary>
         /// <param name="line"></param>
         /// <returns></returns>
-        private string GetComment(string line, out string comment)
+        private string StripComment(string line, out string comment)
         {
             //in the quotation ,the "'" should be ignored
             //eg.Public Declare Function SHGetPathFromIDListA Lib "shell32" (ByVal pidl As Long, ByVal pszPath As String) As Long'dd
@@ -508,7 +500,7 @@ namespace VBAIndenter
         /// <returns></returns>
         private bool IsMoreLines(string line)
         {
-            // Returns true only when the text, already trimmed by GetComment, ends in "_".
+            // Returns true only when the text, already trimmed by StripComment, ends in "_".
             if (line.Length == 0) { return false; }
             return line.EndsWith("_");
         }
