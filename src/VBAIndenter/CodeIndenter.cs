@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.Vbe.Interop;
 
 namespace VBAIndenter
@@ -74,13 +73,13 @@ namespace VBAIndenter
                 {
                     if (!(previous.Length != 0 && !previous.StartsWith("#") && !previous.StartsWith("REM", StringComparison.OrdinalIgnoreCase)) || previous.StartsWith("'"))
                     {
-                        ((_CodeModule)module).DeleteLines(line, 1);
+                        module.DeleteLines(line, 1);
                     }
                     else
                     {
                         if (!(next.StartsWith("Sub ") || next.StartsWith("Function ") || next.StartsWith("Property ") || (next.StartsWith("Public Sub ") || next.StartsWith("Public Function ")) || (next.StartsWith("Public Property ") || next.StartsWith("Private Sub ") || next.StartsWith("Private Function ")) || (next.StartsWith("Private Property ") || next.StartsWith("Friend Sub ") || next.StartsWith("Friend Function ")) || (next.StartsWith("Friend Property ") || next.StartsWith("Static Sub ") || next.StartsWith("Static Function ")) || next.StartsWith("Static Property ")))
                         {
-                            ((_CodeModule)module).DeleteLines(line, 1);
+                            module.DeleteLines(line, 1);
                         }
                     }
                 }
@@ -125,16 +124,15 @@ namespace VBAIndenter
                 int lineCount = 0;
                 VBComponents components = null;
                 CodeModule module = null;
-                VbaApi.VbeSession host = VbaApi.VbeSession.Instance;
+                VbaApi.VbeSession session = VbaApi.VbeSession.Instance;
                 if (VbaApi.VbeSession.Instance.CodePaneModule == null)
                     return 0;
-                int result;
                 try
                 {
                     switch (indentType)
                     {
                         case IndentType.CurrentProcedure:
-                            module = host.SelectedCodeModule;
+                            module = session.SelectedCodeModule;
                             if (module == null)
                                 return 0;
                             int startLine;
@@ -145,13 +143,13 @@ namespace VBAIndenter
                             // in the code pane.
                             VbaApi.VbeSession.Instance.CachedCodePane.GetSelection(out startLine, out startColumn, out endLine, out endColumn);
                             vbext_ProcKind procKind;
-                            string ProcName = module.get_ProcOfLine(startLine, out procKind);
-                            if (ProcName != null)
+                            string procName = module.get_ProcOfLine(startLine, out procKind);
+                            if (procName != null)
                             {
-                                int procStartLine = module.get_ProcStartLine(ProcName, procKind);
+                                int procStartLine = module.get_ProcStartLine(procName, procKind);
                                 string codeline;
-                                int functionBodyStartLine = module.get_ProcBodyLine(ProcName, procKind);
-                                int procLineCount = module.get_ProcCountLines(ProcName, procKind);
+                                int functionBodyStartLine = module.get_ProcBodyLine(procName, procKind);
+                                int procLineCount = module.get_ProcCountLines(procName, procKind);
                                 int functionEndLine = procStartLine + procLineCount - 1;
                                 int firstDirectiveLine = 0;
                                 int directiveDepth = 0;
@@ -235,15 +233,15 @@ namespace VBAIndenter
                             }
                             break;
                         case IndentType.CurrentModule:
-                            module = host.SelectedCodeModule;
+                            module = session.SelectedCodeModule;
                             if (module == null)
                                 return 0;
                             this.IndentLines(module, 1, module.CountOfLines);
                             lineCount = module.CountOfLines;
                             break;
                         case IndentType.Project:
-                            components = host.Components;
-                            VBComponent pvObjectReference = null;
+                            components = session.Components;
+                            VBComponent component = null;
                             int componentIndex = 1;
                             // Components are indexed from 1. A component whose code module fails
                             // is skipped, and the rest of the project is still indented.
@@ -251,8 +249,8 @@ namespace VBAIndenter
                             {
                                 try
                                 {
-                                    pvObjectReference = components.Item((object)componentIndex);
-                                    CodeModule codeModule = pvObjectReference.CodeModule;
+                                    component = components.Item(componentIndex);
+                                    CodeModule codeModule = component.CodeModule;
                                     if (codeModule != null)
                                     {
                                         this.IndentLines(codeModule, 1, codeModule.CountOfLines);
@@ -268,32 +266,31 @@ namespace VBAIndenter
                                     // Each component reference is released every pass, including
                                     // after an error, so COM references are not held for the rest
                                     // of the session.
-                                    if (pvObjectReference != null)
-                                        VbaApi.OleInterop.ReleaseComObject(pvObjectReference);
+                                    if (component != null)
+                                        VbaApi.OleInterop.ReleaseComObject(component);
                                 }
                                 ++componentIndex;
                             }
                             break;
                     }
-                    result = lineCount;
+                    return lineCount;
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show("Indenter VBE error:" + ex.Message, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    result = 0;
+                    return 0;
                 }
-                return result;
             }
         }
 
         /// <summary>
-        /// Re-indents lines StartLine..EndLine (1-based, inclusive) to four spaces per level.
+        /// Re-indents lines startLine..endLine (1-based, inclusive) to four spaces per level.
         /// Nesting is tracked by the first word of each line after GetCodePart strips comments and
         /// access modifiers. An empty range returns without touching the module.
         /// </summary>
-        private void IndentLines(CodeModule CodeModule, int StartLine, int EndLine)
+        private void IndentLines(CodeModule module, int startLine, int endLine)
         {
-            if (EndLine < StartLine)
+            if (endLine < startLine)
                 return;
             bool increaseAfter = false;
             bool decreaseBefore = false;
@@ -305,16 +302,15 @@ namespace VBAIndenter
             // Before indenting, the last line of the module is rewritten through an
             // insert/insert/delete sequence, so the module ends in a known layout. It only runs
             // when the last line has more than one non-space character.
-            int lastLine = CodeModule.CountOfLines;
-            string lastLineText = CodeModule[lastLine, 1];
-            int length = lastLineText.Trim().Length;
-            if (length > 1)
+            int lastLine = module.CountOfLines;
+            string lastLineText = module[lastLine, 1];
+            if (lastLineText.Trim().Length > 1)
             {
-                CodeModule.InsertLines(CodeModule.CountOfLines, "");
-                CodeModule.InsertLines(CodeModule.CountOfLines - 1, lastLineText);
-                ((_CodeModule)CodeModule).DeleteLines(CodeModule.CountOfLines, 1);
+                module.InsertLines(module.CountOfLines, "");
+                module.InsertLines(module.CountOfLines - 1, lastLineText);
+                module.DeleteLines(module.CountOfLines, 1);
             }
-            int countOfDeclarationLines = CodeModule.CountOfDeclarationLines;
+            int countOfDeclarationLines = module.CountOfDeclarationLines;
             bool inDeclarations = false;
             bool isDirective = false;
             bool procedureClosed = true;
@@ -322,12 +318,12 @@ namespace VBAIndenter
             // Case first closes the previous one.
             bool selectStarted = true;
             int directiveDepth = 0;
-            int lineIndex = StartLine;
-            while (lineIndex <= EndLine)
+            int lineIndex = startLine;
+            while (lineIndex <= endLine)
             {
                 string secondWord = "";
                 isDirective = false;
-                string codeline = CodeModule[lineIndex, 1];
+                string codeline = module[lineIndex, 1];
                 // Sub/Function/Property words inside the declarations section do not open a
                 // procedure level.
                 inDeclarations = lineIndex <= countOfDeclarationLines;
@@ -412,19 +408,19 @@ namespace VBAIndenter
                         // only "End X" forms are examined.
                         if (codePart.Length > 3)
                         {
-                            string Expression = codePart.Substring(3).Trim().Split(' ')[0];
-                            if (Operators.CompareString(Expression, "If", false) == 0 || Operators.CompareString(Expression, "With", false) == 0 || (Operators.CompareString(Expression, "Select", false) == 0 || Operators.CompareString(Expression, "Type", false) == 0) || Operators.CompareString(Expression, "Enum", false) == 0)
+                            string blockWord = codePart.Substring(3).Trim().Split(' ')[0];
+                            if (blockWord == "If" || blockWord == "With" || (blockWord == "Select" || blockWord == "Type") || blockWord == "Enum")
                             {
                                 decreaseBefore = true;
                                 // End Select drops two levels: one for the open Case and one for
                                 // the Select itself. The extra one is taken here, and
                                 // decreaseBefore takes the other.
-                                if (Operators.CompareString(Expression, "Select", false) == 0)
+                                if (blockWord == "Select")
                                 {
                                     lvl -= 1;
                                 }
                             }
-                            else if (Operators.CompareString(Expression, "Sub", false) == 0 || Operators.CompareString(Expression, "Function", false) == 0 || Operators.CompareString(Expression, "Property", false) == 0)
+                            else if (blockWord == "Sub" || blockWord == "Function" || blockWord == "Property")
                             {
                                 decreaseBefore = true;
                                 procedureClosed = true;
@@ -471,32 +467,32 @@ namespace VBAIndenter
                         MessageBox.Show("行号：" + lineIndex.ToString() + "发生缩进错误，请检查代码语句是否符合排版规则！", "错误：", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         lvl = 0;
                     }
-                    string Left = codeline.Trim();
+                    string trimmed = codeline.Trim();
                     if (lvl > 0)
                     {
                         // Current leading whitespace width; the line is rewritten only when it
                         // differs from the target, so unchanged lines are not replaced.
-                        int length1 = codeline.Length - codeline.TrimStart(new char[0]).Length;
+                        int currentIndent = codeline.Length - codeline.TrimStart(new char[0]).Length;
                         // Inside a procedure whose header sits in a top-level #If, the #Else/#End
                         // of that block are placed one level shallower. This lines them up with
                         // the #If rather than with the procedure body.
                         if ((!inDeclarations && !procedureClosed) & isDirective)
                         {
-                            if (directiveDepth == 1 & directiveProcedure && (Operators.CompareString(firstWord, "#Else", false) == 0 || Operators.CompareString(firstWord, "#End", false) == 0))
+                            if (directiveDepth == 1 & directiveProcedure && (firstWord == "#Else" || firstWord == "#End"))
                             {
                                 // Example: at lvl 3, the target is (3-1)*4 = 8 spaces instead of
                                 // 12.
-                                if ((lvl - 1) * 4 != length1)
-                                    CodeModule.ReplaceLine(lineIndex, Strings.Space((lvl - 1) * 4) + Left);
+                                if ((lvl - 1) * 4 != currentIndent)
+                                    module.ReplaceLine(lineIndex, Strings.Space((lvl - 1) * 4) + trimmed);
                             }
-                            else if (lvl * 4 != length1)
-                                CodeModule.ReplaceLine(lineIndex, Strings.Space(lvl * 4) + Left);
+                            else if (lvl * 4 != currentIndent)
+                                module.ReplaceLine(lineIndex, Strings.Space(lvl * 4) + trimmed);
                         }
-                        else if (lvl * 4 != length1)
-                            CodeModule.ReplaceLine(lineIndex, Strings.Space(lvl * 4) + Left);
+                        else if (lvl * 4 != currentIndent)
+                            module.ReplaceLine(lineIndex, Strings.Space(lvl * 4) + trimmed);
                     }
-                    else if (Left.Length != codeline.Length)
-                        CodeModule.ReplaceLine(lineIndex, Left);
+                    else if (trimmed.Length != codeline.Length)
+                        module.ReplaceLine(lineIndex, trimmed);
                     if (increaseAfter)
                     {
                         lvl += 1;
@@ -535,30 +531,30 @@ namespace VBAIndenter
         /// </summary>
         private string GetCodePart(string codeline)
         {
-            int count = 0;
+            int quoteCount = 0;
             codeline = codeline.Trim();
             if (codeline.StartsWith("'"))
                 return codeline;
             if (codeline.StartsWith("REM"))
                 return codeline;
-            int Start = 0;
-            while (Start < codeline.Length)
+            int position = 0;
+            while (position < codeline.Length)
             {
-                string character = codeline.Substring(Start, 1);
-                if (Operators.CompareString(character, "\"", false) == 0)
-                    count += 1;
-                else if (Operators.CompareString(character, "\'", false) == 0)
+                string character = codeline.Substring(position, 1);
+                if (character == "\"")
+                    quoteCount += 1;
+                else if (character == "\'")
                 {
                     // An apostrophe starts a comment only when an even number of double quotes
                     // precede it, that is, when it is outside a string literal. For example, in "x
                     // = "a'b" ' note" the first apostrophe follows one quote and is kept.
-                    if (count % 2 == 0)
+                    if (quoteCount % 2 == 0)
                     {
-                        codeline = codeline.Substring(0, Start).Trim();
+                        codeline = codeline.Substring(0, position).Trim();
                         break;
                     }
                 }
-                Start += 1;
+                position += 1;
             }
             if (codeline.ToLower().StartsWith("public "))
                 codeline = codeline.Substring(7).Trim();
