@@ -18,13 +18,13 @@ namespace VBAIndenter
     {
 
         #region Properties
-        internal bool OK;
+        internal bool initialized;
         private Dictionary<String, ApiTextFile.TxtApiInfo> apiDic;
         /// <summary>
         /// Subclasses the host window so the pane can follow its resizes; created once by
         /// InitListener.
         /// </summary>
-        private VbaApi.SizeChangedWindow _addin32;
+        private VbaApi.SizeChangedWindow _hostWindow;
         private const int WM_KEYDOWN = 0x0100;
         #endregion
 
@@ -170,7 +170,7 @@ namespace VBAIndenter
         /// </summary>
         public APIViewerHost()
         {
-            OK = false;
+            initialized = false;
             components = null;
             InitializeComponent();
             this.BackColor = SystemColors.Control;
@@ -191,10 +191,10 @@ namespace VBAIndenter
         /// </summary>
         public void InitListener(IntPtr handle)
         {
-            if (_addin32 != null)
+            if (_hostWindow != null)
                 return;
-            _addin32 = new VbaApi.SizeChangedWindow(handle);
-            _addin32.SizeChanged2 += HandleResized;
+            _hostWindow = new VbaApi.SizeChangedWindow(handle);
+            _hostWindow.SizeChanged += HandleResized;
             return;
         }
 
@@ -203,9 +203,9 @@ namespace VBAIndenter
         /// </summary>
         public void ReleaseNativeWindowsHandle()
         {
-            if (_addin32 == null) return;
-            _addin32.SizeChanged2 -= HandleResized;
-            _addin32.ReleaseHandle();
+            if (_hostWindow == null) return;
+            _hostWindow.SizeChanged -= HandleResized;
+            _hostWindow.ReleaseHandle();
         }
 
         private void HandleResized(object sender, EventArgs e)
@@ -271,17 +271,18 @@ namespace VBAIndenter
 
         #region load data
         /// <summary>
-        /// Returns true once the loader's dictionary is non-null; OK never goes back to false here.
+        /// Returns true once the loader's dictionary is non-null; initialized never goes back to
+        /// false here.
         /// </summary>
-        internal bool IsInitialized(VbaApi.ApiDatabase apitxt)
+        internal bool IsInitialized(VbaApi.ApiDatabase database)
         {
             //data loaded
-            apiDic = apitxt.ApiInfos;
+            apiDic = database.ApiInfos;
             if (apiDic != null)
             {
-                OK = true;
+                initialized = true;
             }
-            return OK;
+            return initialized;
         }
         #endregion
 
@@ -292,10 +293,10 @@ namespace VBAIndenter
         /// </summary>
         public void AdjustSize()
         {
-            IntPtr hostWin32 = VbaApi.NativeMethods.GetParent(Handle);
-            VbaApi.NativeMethods.RECT Hostsize = new VbaApi.NativeMethods.RECT();
-            if (VbaApi.NativeMethods.GetClientRect(hostWin32, out Hostsize))
-                this.Size = new System.Drawing.Size(Hostsize.right - Hostsize.left, Hostsize.bottom - Hostsize.top);
+            IntPtr parent = VbaApi.NativeMethods.GetParent(Handle);
+            VbaApi.NativeMethods.RECT clientRect = new VbaApi.NativeMethods.RECT();
+            if (VbaApi.NativeMethods.GetClientRect(parent, out clientRect))
+                this.Size = new System.Drawing.Size(clientRect.right - clientRect.left, clientRect.bottom - clientRect.top);
             Invalidate();
         }
         #endregion
@@ -342,13 +343,12 @@ namespace VBAIndenter
             // BeginUpdate/EndUpdate add all results with a single repaint.
             if (found.Count > 0)
             {
-                var list = lbxSearchresults;
-                list.BeginUpdate();
+                lbxSearchresults.BeginUpdate();
                 foreach (ApiTextFile.TxtApiInfo api in found)
                 {
-                    list.Items.Add(api);
+                    lbxSearchresults.Items.Add(api);
                 }
-                list.EndUpdate();
+                lbxSearchresults.EndUpdate();
             }
 
         }

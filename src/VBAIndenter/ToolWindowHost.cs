@@ -11,7 +11,7 @@ namespace VBAIndenter
     public class ToolWindowHost : UserControl
     {
         const int WM_KEYDOWN = 0x100;
-        VbaApi.SizeChangedWindow _nwindow;
+        VbaApi.SizeChangedWindow _sizeListener;
 
         [DllImport("user32.dll")]
         static extern IntPtr GetParent(IntPtr hWnd);
@@ -31,24 +31,25 @@ namespace VBAIndenter
         public ToolWindowHost() { }
 
         /// <summary>
-        /// Hooks the given native window only while _nwindow is null, so later calls with another
-        /// handle are ignored. Each WM_SIZE on that window refits this control to its parent.
+        /// Hooks the given native window only while _sizeListener is null, so later calls with
+        /// another handle are ignored. Each WM_SIZE on that window refits this control to its
+        /// parent.
         /// </summary>
         public void InitListener(IntPtr handle)
         {
-            if (_nwindow == null)
+            if (_sizeListener == null)
             {
-                _nwindow = new VbaApi.SizeChangedWindow(handle);
-                _nwindow.SizeChanged2 += nativeWindow_SizeChanged;
+                _sizeListener = new VbaApi.SizeChangedWindow(handle);
+                _sizeListener.SizeChanged += nativeWindow_SizeChanged;
             }
         }
 
         public void ReleaseNativeWindowsHandle()
         {
-            if (_nwindow != null)
+            if (_sizeListener != null)
             {
-                _nwindow.SizeChanged2 -= nativeWindow_SizeChanged;
-                _nwindow.ReleaseHandle();
+                _sizeListener.SizeChanged -= nativeWindow_SizeChanged;
+                _sizeListener.ReleaseHandle();
             }
         }
 
@@ -65,8 +66,6 @@ namespace VBAIndenter
         /// </summary>
         protected override bool ProcessKeyPreview(ref Message m)
         {
-            var processed = false;
-           
             if (m.Msg == WM_KEYDOWN)
             {
                 //' catch keydown event
@@ -79,10 +78,7 @@ namespace VBAIndenter
                 }
             }
 
-            if (!processed)            
-                processed = base.ProcessKeyPreview(ref m);
-
-            return processed;
+            return base.ProcessKeyPreview(ref m);
         }
 
         public virtual void Activate() { }
@@ -119,10 +115,10 @@ namespace VBAIndenter
         {
             IntPtr hwnd = GetParent(this.Handle);
             // 256-character buffer. GetClassName truncates longer class names to fit.
-            StringBuilder _cName = new StringBuilder(256);
-            VbaApi.NativeMethods.GetClassName(hwnd, _cName, _cName.Capacity);
+            StringBuilder className = new StringBuilder(256);
+            VbaApi.NativeMethods.GetClassName(hwnd, className, className.Capacity);
 
-            classname = _cName.ToString();
+            classname = className.ToString();
             return hwnd;
         }
 
@@ -130,10 +126,10 @@ namespace VBAIndenter
         {
             var parent = GetParent(this.Handle);
             var gParent = GetParent(parent);
-            StringBuilder _cName = new StringBuilder(256);
-            VbaApi.NativeMethods.GetClassName(gParent, _cName, _cName.Capacity);
+            StringBuilder className = new StringBuilder(256);
+            VbaApi.NativeMethods.GetClassName(gParent, className, className.Capacity);
             
-            classname = _cName.ToString();
+            classname = className.ToString();
             return gParent;
         }
 
@@ -141,20 +137,20 @@ namespace VBAIndenter
         {
             var winParent = GetParent(this.Handle);
             var winGParent = GetParent(winParent);
-            var _cName = new StringBuilder(256);
-            VbaApi.NativeMethods.GetClassName(winGParent, _cName, _cName.Capacity);
+            var className = new StringBuilder(256);
+            VbaApi.NativeMethods.GetClassName(winGParent, className, className.Capacity);
             // Only a VBFloatingPalette grandparent is resized; any other grandparent keeps its
             // size. The width sets the new outer width, while left, top and height come from the
             // current window rect. MoveWindow does not repaint, and AdjustSize then refits this
             // control.
-            var isStuck = _cName.ToString() == "VBFloatingPalette";
+            var isFloating = className.ToString() == "VBFloatingPalette";
             var rectGParent = new VbaApi.NativeMethods.RECT();
             VbaApi.NativeMethods.GetWindowRect(winGParent, out rectGParent);
                  
             var rectParent = new VbaApi.NativeMethods.RECT();
             VbaApi.NativeMethods.GetClientRect(winParent, out rectParent);
             
-            if (isStuck)
+            if (isFloating)
             {
                 VbaApi.NativeMethods.MoveWindow(winGParent,
                                   rectGParent.left, rectGParent.top,

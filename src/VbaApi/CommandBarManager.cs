@@ -164,7 +164,7 @@ namespace VbaApi
                 return vbebars[name];
             }
             catch { }
-            CommandBar bar = ((_CommandBars)vbebars).Add(name, Type.Missing, Type.Missing, true);
+            CommandBar bar = vbebars.Add(name, Type.Missing, Type.Missing, true);
             return bar;
         }
 
@@ -179,7 +179,7 @@ namespace VbaApi
             if (vbebars == null) return null;
             // Not a replacement menu bar, and temporary. Visibility and protection can only be set
             // once the bar exists.
-            CommandBar bar = ((_CommandBars)vbebars).Add(name, position, false, true);
+            CommandBar bar = vbebars.Add(name, position, false, true);
             bar.Visible = true;
             // Stops the user from customizing the bar's controls.
             bar.Protection = MsoBarProtection.msoBarNoCustomize;
@@ -199,7 +199,7 @@ namespace VbaApi
         public CommandBar AddMenuBar(string name, bool isReplaceActiveMenubar, MsoBarPosition position)
         {
             if (vbebars == null) return null;
-            CommandBar bar = ((_CommandBars)vbebars).Add(name, position, isReplaceActiveMenubar, true);
+            CommandBar bar = vbebars.Add(name, position, isReplaceActiveMenubar, true);
             return bar;
         }
 
@@ -477,11 +477,11 @@ namespace VbaApi
         {
             // Type and Tag are left unspecified, so this matches on id alone. With isVisible
             // false, hidden controls are searched too.
-            return (vbebars == null) ? null : ((_CommandBars)vbebars).FindControl(Type.Missing, id, Type.Missing, isVisible);
+            return (vbebars == null) ? null : vbebars.FindControl(Type.Missing, id, Type.Missing, isVisible);
         }
         public CommandBarControl FindControlByTypeAndId(MsoControlType type, int id, bool isVisible = false)
         {
-            return (vbebars == null) ? null : ((_CommandBars)vbebars).FindControl(type, id, Type.Missing, isVisible);
+            return (vbebars == null) ? null : vbebars.FindControl(type, id, Type.Missing, isVisible);
         }
         /// <summary>
         /// 查找菜单栏和工具栏中的菜单项和工具条控件.
@@ -494,7 +494,7 @@ namespace VbaApi
         {
             // Unlike FindControlByTypeAndId, this returns every control matching the type and id,
             // not just one.
-            return vbebars == null ? null : ((_CommandBars)vbebars).FindControls(type, id, Type.Missing, isVisible);
+            return vbebars == null ? null : vbebars.FindControls(type, id, Type.Missing, isVisible);
         }
         #endregion
         #endregion

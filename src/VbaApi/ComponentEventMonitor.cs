@@ -30,7 +30,7 @@ namespace VbaApi
             private set { _instance = value; }
         }
 
-        // contructor
+        // constructor
         private ComponentEventMonitor() { }
 
         /// <summary>
@@ -41,7 +41,6 @@ namespace VbaApi
             _added = false;
             _instance = null;
             _disposed = false;
-            _added = false;
             Instance = new ComponentEventMonitor();
         }
 
@@ -68,8 +67,7 @@ namespace VbaApi
                     _sink.VBComponentSelected -= OnComponentSelected;
                     _sink.VBComponentRemoved -= OnComponentRemoved;
                 }
-                var finalize = _cp != null;
-                if (finalize && disposing)
+                if (_cp != null && disposing)
                 {
                     _cp.Unadvise(_cookie);
                     OleInterop.ReleaseComObject(_cp);

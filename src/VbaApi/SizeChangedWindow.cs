@@ -8,7 +8,7 @@ namespace VbaApi
      class SizeChangedWindow : NativeWindow    
     {
         /// <summary>
-        /// WM_SIZE message id. Only this message raises SizeChanged2; every other message passes
+        /// WM_SIZE message id. Only this message raises SizeChanged; every other message passes
         /// straight through.
         /// </summary>
         public const int WmSize = 5; //5 is WM_SIZE
@@ -21,9 +21,9 @@ namespace VbaApi
             if (m.Msg == WmSize)
             {
                 //if listeners are available notify them
-                if(SizeChanged2 != null)
+                if(SizeChanged != null)
                 {
-                    SizeChanged2(this, new EventArgs());
+                    SizeChanged(this, new EventArgs());
                 }
             }
             // Base processing runs for every message after listeners are notified, so the window
@@ -32,7 +32,7 @@ namespace VbaApi
         }
 
         //Add a controle changed event
-        public event EventHandler SizeChanged2;
+        public event EventHandler SizeChanged;
 
         //contructors
         public SizeChangedWindow(IntPtr handle)
