@@ -46,12 +46,12 @@ namespace VBAIndenter
             hWnd = FindWindow(null, WindowTitle);
             // Returns quietly when no window has this exact title, so the user gets no message for
             // that case.
-            if (hWnd == null || hWnd == IntPtr.Zero)
+            if (hWnd == IntPtr.Zero)
             {
                 return;
             }
-            byte[] sarr = XmlSerializer<TypeModel.VBACodePackage>(code);
-            if (sarr == null)
+            byte[] payload = XmlSerializer<TypeModel.VBACodePackage>(code);
+            if (payload == null)
             {
                 MessageBox.Show("序列化失败！如果这个问题可以复现，请与作者联系。");
                 return;
@@ -60,9 +60,9 @@ namespace VBAIndenter
             // The receiver can read the content kind from dwData, which carries CodeType as an
             // integer.
             cds.dwData = (IntPtr)(int)code.CodeType;       // 你可以根据这个确定发送什么内容，若不然，这个值可以取0
-            cds.lpData = Marshal.AllocCoTaskMem(sarr.Length);  // 为数据分配空间
-            Marshal.Copy(sarr, 0, cds.lpData, sarr.Length);    // 拷贝数据到新分配的空间
-            cds.cbData = sarr.Length;    // 数据长度
+            cds.lpData = Marshal.AllocCoTaskMem(payload.Length);  // 为数据分配空间
+            Marshal.Copy(payload, 0, cds.lpData, payload.Length);    // 拷贝数据到新分配的空间
+            cds.cbData = payload.Length;    // 数据长度
             // SendMessage returns only after the receiver has handled WM_COPYDATA, so the buffer
             // can be freed on the next line. The receiver has to copy the data before it returns.
             SendMessage(hWnd, WM_COPYDATA, 0, ref cds);     // 发送WM_COPYDATA 
@@ -78,8 +78,8 @@ namespace VBAIndenter
             {
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    System.Xml.Serialization.XmlSerializer serlzr = new System.Xml.Serialization.XmlSerializer(typeof(T));
-                    serlzr.Serialize(ms, obj);
+                    System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(T));
+                    serializer.Serialize(ms, obj);
                     return ms.ToArray();
                 }
             }

@@ -90,7 +90,7 @@ namespace VBAIndenter
                 return;
             }
 
-            string code_str = package.CodeContent;
+            string code = package.CodeContent;
 
 
 
@@ -101,21 +101,21 @@ namespace VBAIndenter
                         #region 普通文本模式
 
                         //每次插入一行代码注释
-                        string[] daima = code_str.Split(new string[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int i = 0; i < daima.Length; i++)
+                        string[] lines = code.Split(new string[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < lines.Length; i++)
                         {
-                            if (!daima[i].StartsWith("'"))
-                                daima[i] = "'" + daima[i];
+                            if (!lines[i].StartsWith("'"))
+                                lines[i] = "'" + lines[i];
                         }
 
                         // The lines are rejoined with "\r". For example, "a\r\n\r\n'b" becomes
                         // "'a\r'b".
-                        code_str = string.Join("\r", daima);
+                        code = string.Join("\r", lines);
 
                         // Only the selection's start line is used. The text goes in before that
                         // line, and existing lines move down.
-                        VbeSession.Instance.CachedCodePane.GetSelection(out int entry_lineNo, out int entry_columnNo, out int entry_endLineNo, out int entry_endColumn);  //获取当前光标信息
-                        VbeSession.Instance.CodePaneModule.InsertLines(entry_lineNo, code_str);//插入
+                        VbeSession.Instance.CachedCodePane.GetSelection(out int startLine, out int startColumn, out int endLine, out int endColumn);  //获取当前光标信息
+                        VbeSession.Instance.CodePaneModule.InsertLines(startLine, code);//插入
 
                         #endregion
                         break;
@@ -125,8 +125,8 @@ namespace VBAIndenter
                 case CodeType.SubProcedure:
                     {
                         #region 逻辑各式和语句及子过程
-                        VbeSession.Instance.CachedCodePane.GetSelection(out int entry_lineNo, out int entry_columnNo, out int entry_endLineNo, out int entry_endColumn);  //获取当前光标信息
-                        VbeSession.Instance.CodePaneModule.InsertLines(entry_lineNo, code_str);//插入
+                        VbeSession.Instance.CachedCodePane.GetSelection(out int startLine, out int startColumn, out int endLine, out int endColumn);  //获取当前光标信息
+                        VbeSession.Instance.CodePaneModule.InsertLines(startLine, code);//插入
 
                         #endregion
                         break;
@@ -136,44 +136,44 @@ namespace VBAIndenter
                 case CodeType.ClassModule:
                     {
                         #region 添加模块
-                        VBComponents myComponents = VbeSession.Instance.Components;
-                        if (null != myComponents)
+                        VBComponents components = VbeSession.Instance.Components;
+                        if (null != components)
                         {
-                            string myModuleName = string.Empty;
+                            string moduleName = string.Empty;
                             // The header prefix ''ModuleName=" is 14 characters long, so the name
                             // starts at index 14.
-                            if (code_str.StartsWith("''ModuleName=\""))
+                            if (code.StartsWith("''ModuleName=\""))
                             {
-                                int first = code_str.IndexOf("\"", 14);
-                                int second = code_str.IndexOf("\n", 14);
+                                int first = code.IndexOf("\"", 14);
+                                int second = code.IndexOf("\n", 14);
                                 // first > 15 requires a name of at least two characters. For
                                 // example, ''ModuleName="Tools" gives first = 19 and the name
                                 // "Tools".
                                 if (first > 15 && second > first)
                                 {
-                                    myModuleName = code_str.Substring(14, first - 14);
+                                    moduleName = code.Substring(14, first - 14);
                                     // The header line is removed through its "\n" only when
                                     // parsing succeeds. Otherwise the whole text, header included,
                                     // is inserted.
-                                    code_str = code_str.Substring(second + 1, code_str.Length - second - 1);
+                                    code = code.Substring(second + 1, code.Length - second - 1);
                                 }
                             }
                             // The parsed name is offered as the default. Cancel or an empty entry
                             // returns "", which skips module creation.
-                            string newName = Interaction.InputBox("请输入要插入的模块名", "友情提示：", myModuleName, -1, -1);
+                            string newName = Interaction.InputBox("请输入要插入的模块名", "友情提示：", moduleName, -1, -1);
 
                             if (!string.IsNullOrEmpty(newName))
                             {
                                 bool isUnique = true;
-                                VBComponent vbo = null;
+                                VBComponent existing = null;
                                 // VBComponents is 1-based. Names are compared case-sensitively.
                                 // Items that throw are skipped.
-                                for (int i = 1; i <= myComponents.Count; i++)
+                                for (int i = 1; i <= components.Count; i++)
                                 {
                                     try
                                     {
-                                        vbo = myComponents.Item(i);
-                                        if (vbo.Name == newName)
+                                        existing = components.Item(i);
+                                        if (existing.Name == newName)
                                             isUnique = false;
                                     }
                                     catch
@@ -183,32 +183,32 @@ namespace VBAIndenter
                                     {
                                         // Each component wrapper is released as soon as it is
                                         // checked, so the editor does not hold extra references.
-                                        if (null != vbo)
-                                            OleInterop.ReleaseComObject(vbo);
+                                        if (null != existing)
+                                            OleInterop.ReleaseComObject(existing);
                                     }
                                     if (!isUnique) break;
                                 }
                                 if (isUnique)
                                 {
-                                    VBComponent vbc = null;
+                                    VBComponent added = null;
                                     try
                                     {
                                         // The module is added first and renamed afterwards.
                                         if (package.CodeType == CodeType.StandardModule)
                                         {
-                                            vbc = myComponents.Add(vbext_ComponentType.vbext_ct_StdModule);
-                                            vbc.Name = newName;
-                                            CodeModule cm = vbc.CodeModule;
-                                            cm.AddFromString(code_str);
-                                            OleInterop.ReleaseComObject(cm);
+                                            added = components.Add(vbext_ComponentType.vbext_ct_StdModule);
+                                            added.Name = newName;
+                                            CodeModule module = added.CodeModule;
+                                            module.AddFromString(code);
+                                            OleInterop.ReleaseComObject(module);
                                         }
                                         else
                                         {
-                                            vbc = myComponents.Add(vbext_ComponentType.vbext_ct_ClassModule);
-                                            vbc.Name = newName;
-                                            CodeModule cm2 = vbc.CodeModule;
-                                            cm2.AddFromString(code_str);
-                                            OleInterop.ReleaseComObject(cm2);
+                                            added = components.Add(vbext_ComponentType.vbext_ct_ClassModule);
+                                            added.Name = newName;
+                                            CodeModule module = added.CodeModule;
+                                            module.AddFromString(code);
+                                            OleInterop.ReleaseComObject(module);
                                         }
                                     }
                                     catch (Exception e)
@@ -217,8 +217,8 @@ namespace VBAIndenter
                                     }
                                     finally
                                     {
-                                        if (null != vbc)
-                                            OleInterop.ReleaseComObject(vbc);
+                                        if (null != added)
+                                            OleInterop.ReleaseComObject(added);
                                     }
                                 }
                                 else
@@ -262,9 +262,9 @@ namespace VBAIndenter
         public void RegisterROT()
         {
             // The class GUID is the key clients use to find this object through GetActiveObject.
-            Guid testID = typeof(ComServer).GUID;
+            Guid classId = typeof(ComServer).GUID;
             m_dwRegister = 0;
-            uint result = OleInterop.RegisterActiveObject(ComServer.Instance, ref testID, ACTIVEOBJECT_STRONG, out m_dwRegister);
+            uint result = OleInterop.RegisterActiveObject(ComServer.Instance, ref classId, ACTIVEOBJECT_STRONG, out m_dwRegister);
             if (result != 0)
             {
                 // The failure HRESULT is logged in hex, and m_dwRegister stays 0.
@@ -287,11 +287,11 @@ namespace VBAIndenter
             // nothing.
             if (m_dwRegister != 0)
             {
-                int result = OleInterop.CreateBindCtx(0, out IBindCtx mBindCtx);
+                OleInterop.CreateBindCtx(0, out IBindCtx mBindCtx);
                 mBindCtx.GetRunningObjectTable(out IRunningObjectTable rotTable);
                 try
                 {
-                    rotTable.Revoke((int)m_dwRegister);
+                    rotTable.Revoke(m_dwRegister);
                 }
                 catch (Exception ex)
                 {
