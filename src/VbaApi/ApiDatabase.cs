@@ -19,7 +19,7 @@ namespace VbaApi
         /// Holds the lines of the last loaded resource. It stays null until LoadResource runs, and
         /// until then ParseSourceLines does nothing.
         /// </summary>
-        private string[] VBContentSource = null;
+        private string[] sourceLines = null;
 
         private string accumulatedText;
         public string AccumulatedText { get { return accumulatedText; }set { accumulatedText = value; } }
@@ -40,7 +40,7 @@ namespace VbaApi
         /// Set by LoadResource from the resource name. It decides which token positions the parser
         /// reads and which fields of an entry it fills.
         /// </summary>
-        private bool isFromVBAX64Folder = false;            //处理txt文件的时候，区分txt文件是x64还是x86的
+        private bool isPtrSafeResource = false;            //处理txt文件的时候，区分txt文件是x64还是x86的
         private static ApiDatabase instance = null;
         internal static ApiDatabase Instance { get { return instance; } private set { instance = value; } }
 
@@ -62,7 +62,7 @@ namespace VbaApi
             // assembly named Tool, both "Api.txt" and ".Api.txt" give "Tool.Api.txt".
             Assembly assembly = Assembly.GetExecutingAssembly();     //读取嵌入资源：文件属性的“生成操作”设为“嵌入的资源”
             string assemblyName = Path.GetFileNameWithoutExtension(assembly.Location);
-            string VBAVersionIndependentTxtSource = string.Empty;
+            string resourceText = string.Empty;
             if(!string.IsNullOrEmpty(resourcename))
             {
                 System.Text.StringBuilder resourceFullName = new System.Text.StringBuilder();
@@ -72,19 +72,19 @@ namespace VbaApi
                     resourceFullName.Append(assemblyName + "."+ resourcename);  //ResourceName：资源代名
                 using (Stream resourceStream = assembly.GetManifestResourceStream(resourceFullName.ToString()))
                 {
-                    // A missing resource leaves the text empty, so VBContentSource becomes an
+                    // A missing resource leaves the text empty, so sourceLines becomes an
                     // empty array rather than null.
-                    if (resourceStream != null) { using (StreamReader sr = new StreamReader(resourceStream)) { VBAVersionIndependentTxtSource = sr.ReadToEnd(); } }  // StreamReader几乎可以读出所有编码类型的文本，并不局限于 Unicode 格式
+                    if (resourceStream != null) { using (StreamReader sr = new StreamReader(resourceStream)) { resourceText = sr.ReadToEnd(); } }  // StreamReader几乎可以读出所有编码类型的文本，并不局限于 Unicode 格式
                 }
                 // The flag changes only when a name is given. An empty name keeps the previous
-                // mode but still empties VBContentSource.
+                // mode but still empties sourceLines.
                 if (resourcename.ToUpper().Contains("PTRSAFE"))
-                    isFromVBAX64Folder = true;
+                    isPtrSafeResource = true;
                 else
-                    isFromVBAX64Folder = false;
+                    isPtrSafeResource = false;
             }
             // Lines are split on CRLF only, and blank lines are dropped.
-            VBContentSource = VBAVersionIndependentTxtSource.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            sourceLines = resourceText.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 
         }
 
@@ -115,7 +115,7 @@ namespace VbaApi
             // Walks the loaded lines as a small state machine. Comment lines outside a Type are
             // skipped. Declare/Const/Public lines become entries. Type blocks are collected until
             // End Type. Entries are keyed in lower case, so keys differing only in case merge.
-            if (VBContentSource == null)
+            if (sourceLines == null)
                 return null;
 
 
@@ -129,7 +129,7 @@ namespace VbaApi
 
             string pendingMessage = string.Empty;
             string line = string.Empty, apiName = string.Empty, libName = string.Empty, aliasName = string.Empty;
-            foreach (string rawLine in VBContentSource)
+            foreach (string rawLine in sourceLines)
             {
                 // A note from one line is appended to AccumulatedText at the start of the next
                 // loop pass, or after the loop for the last line.
@@ -170,7 +170,7 @@ namespace VbaApi
                         // Token positions assume single spaces. "Declare PtrSafe Function Name Lib
                         // "x" Alias "y"" puts the name, lib and alias at tokens 3, 5 and 7. The
                         // plain form without PtrSafe uses 2, 4 and 6.
-                        if (isFromVBAX64Folder == true)
+                        if (isPtrSafeResource == true)
                         {
                             #region 如果处理X64条件并且Declare信息
                             if (line.StartsWith("Declare"))
@@ -358,7 +358,7 @@ namespace VbaApi
                     #region 需要带PtrSafe符号的Type数据的处理
                     // Same rules as for PtrSafe Declare lines: first x64 text, then an #Else
                     // variant, then a duplicate note.
-                    if (isFromVBAX64Folder == true)
+                    if (isPtrSafeResource == true)
                     {
                         if (apiInfos.ContainsKey(key) == false)
                         {
