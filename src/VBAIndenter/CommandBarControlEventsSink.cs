@@ -23,42 +23,42 @@ namespace VBAIndenter
             add
             {
                 EventHandler<DispatcherEventArgs<object>> handler;
-                EventHandler<DispatcherEventArgs<object>> handler2;
+                EventHandler<DispatcherEventArgs<object>> updated;
                 do
                 {
                     handler = _dispatchClicked;
-                    handler2 = (EventHandler<DispatcherEventArgs<object>>)Delegate.Combine(handler, value);
+                    updated = (EventHandler<DispatcherEventArgs<object>>)Delegate.Combine(handler, value);
                 }
                 while (Interlocked.CompareExchange(
-                  ref _dispatchClicked, handler2, handler) != handler);
+                  ref _dispatchClicked, updated, handler) != handler);
             }
             // Same retry loop as add; removing a handler that was never added leaves the list
             // unchanged.
             remove
             {
                 EventHandler<DispatcherEventArgs<object>> handler;
-                EventHandler<DispatcherEventArgs<object>> handler2;
+                EventHandler<DispatcherEventArgs<object>> updated;
                 do
                 {
                     handler = _dispatchClicked;
-                    handler2 = (EventHandler<DispatcherEventArgs<object>>)Delegate.Remove(handler, value);
+                    updated = (EventHandler<DispatcherEventArgs<object>>)Delegate.Remove(handler, value);
                 }
                 while (Interlocked.CompareExchange(
-                  ref _dispatchClicked, handler2, handler) != handler);
+                  ref _dispatchClicked, updated, handler) != handler);
             }
         }
         //end backing event
 
         public void Click(object CommandBarControl, ref bool handled, ref bool CancelDefault)
         {
-            ClickbackingEvent(_dispatchClicked, CommandBarControl);
+            RaiseClick(_dispatchClicked, CommandBarControl);
         }
 
         /// <summary>
         /// Works on a local copy so a handler removed on another thread after the null check cannot
         /// cause a null call.
         /// </summary>
-        private void ClickbackingEvent(EventHandler<DispatcherEventArgs<object>> dispatched, object CommandBarControl)
+        private void RaiseClick(EventHandler<DispatcherEventArgs<object>> dispatched, object CommandBarControl)
         {
             var handler = dispatched;
             if (handler != null)

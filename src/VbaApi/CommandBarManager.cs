@@ -98,17 +98,17 @@ namespace VbaApi
         /// <summary>
         /// 创建菜单项
         /// </summary>
-        /// <param name="Commandbar">添加到哪个命令栏</param>
+        /// <param name="commandBar">添加到哪个命令栏</param>
         /// <param name="caption">菜单项的显示文本</param>
         /// <param name="type">菜单项的类型</param>
         /// <param name="before">菜单项的位置</param>
         /// <returns>CommandBarControl添加的菜单对象</returns>
-        public CommandBarControl AddControlToBar(CommandBar Commandbar, string caption, MsoControlType type, object before)
+        public CommandBarControl AddControlToBar(CommandBar commandBar, string caption, MsoControlType type, object before)
         {
             if (vbebars == null) return null;
             // Temporary is true, so the host drops this control when it closes and it is not saved
             // with the user's layout.
-            CommandBarControl control = Commandbar.Controls.Add(type, Type.Missing, Type.Missing, before, true);
+            CommandBarControl control = commandBar.Controls.Add(type, Type.Missing, Type.Missing, before, true);
             // Tag keeps the key, not the translated text. The refresh and localize methods read it
             // back to look the caption up again.
             control.Tag = caption;

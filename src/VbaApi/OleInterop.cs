@@ -5,7 +5,7 @@ using System.Runtime.InteropServices.ComTypes;
 namespace VbaApi
 {
     /// <summary>
-    /// Class proving references to the external methods to use COM in the Running Object Table.
+    /// Class providing references to the external methods to use COM in the Running Object Table.
     /// </summary>
     internal class OleInterop
     {
