@@ -115,10 +115,10 @@ namespace VBAIndenter
         {
             IntPtr hwnd = GetParent(this.Handle);
             // 256-character buffer. GetClassName truncates longer class names to fit.
-            StringBuilder className = new StringBuilder(256);
-            VbaApi.NativeMethods.GetClassName(hwnd, className, className.Capacity);
+            StringBuilder buffer = new StringBuilder(256);
+            VbaApi.NativeMethods.GetClassName(hwnd, buffer, buffer.Capacity);
 
-            classname = className.ToString();
+            classname = buffer.ToString();
             return hwnd;
         }
 
@@ -126,10 +126,10 @@ namespace VBAIndenter
         {
             var parent = GetParent(this.Handle);
             var gParent = GetParent(parent);
-            StringBuilder className = new StringBuilder(256);
-            VbaApi.NativeMethods.GetClassName(gParent, className, className.Capacity);
+            StringBuilder buffer = new StringBuilder(256);
+            VbaApi.NativeMethods.GetClassName(gParent, buffer, buffer.Capacity);
             
-            classname = className.ToString();
+            classname = buffer.ToString();
             return gParent;
         }
 
@@ -137,13 +137,13 @@ namespace VBAIndenter
         {
             var winParent = GetParent(this.Handle);
             var winGParent = GetParent(winParent);
-            var className = new StringBuilder(256);
-            VbaApi.NativeMethods.GetClassName(winGParent, className, className.Capacity);
+            var buffer = new StringBuilder(256);
+            VbaApi.NativeMethods.GetClassName(winGParent, buffer, buffer.Capacity);
             // Only a VBFloatingPalette grandparent is resized; any other grandparent keeps its
             // size. The width sets the new outer width, while left, top and height come from the
             // current window rect. MoveWindow does not repaint, and AdjustSize then refits this
             // control.
-            var isFloating = className.ToString() == "VBFloatingPalette";
+            var isFloating = buffer.ToString() == "VBFloatingPalette";
             var rectGParent = new VbaApi.NativeMethods.RECT();
             VbaApi.NativeMethods.GetWindowRect(winGParent, out rectGParent);
                  
